@@ -1,0 +1,116 @@
+using System;
+using System.ComponentModel;
+using Microsoft.Reporting;
+using Log;
+using Tools;
+
+namespace FIRE
+{
+	///<summary>
+	///Show permit report.
+	///</summary>
+	public class Report_Permits : System.Windows.Forms.Form
+	{
+		#region constructors
+
+		public Report_Permits()
+		{
+			// Replaces the shared report with a default-built one. Rows and the subreports read
+			// from it.
+			Global.g_CurrentBase.TheReport = new Reports();
+			InitializeComponent();
+			WindowState = System.Windows.Forms.FormWindowState.Maximized;
+			reportViewer1.SetDisplayMode(Microsoft.Reporting.WinForms.DisplayMode.PrintLayout);
+		}
+
+		#endregion
+
+		#region standard events
+
+		/// <summary>
+		/// Load runs once, so the subreport handler is attached once and before the first render.
+		/// </summary>
+		private void Report_Permits_Load(object sender, EventArgs e)
+		{
+			reportViewer1.LocalReport.SubreportProcessing += Global.SubreportEventHandler;
+			reportViewer1.RefreshReport();
+		}
+
+		/// <summary>
+		/// Counts BoundBook rows of the shared report, not permits.
+		/// </summary>
+		internal int Rows
+		{
+			get
+			{
+				return Global.g_CurrentBase.TheReport.BoundBook.Count;
+			}
+		}
+
+		private void Report_Permits_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)
+		{
+		}
+
+
+		private void reportViewer1_RenderingBegin(object sender, CancelEventArgs e)
+		{
+			Global.g_SetStatusMessage(SeverityLevel.Info, "Loading report...");
+		}
+
+
+		private void reportViewer1_RenderingComplete(object sender, Microsoft.Reporting.WinForms.RenderingCompleteEventArgs e)
+		{
+			Global.g_SetStatusMessage();
+		}
+
+		#endregion
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && (components != null))
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			components = new Container();
+			DetailBindingSource = new System.Windows.Forms.BindingSource(components);
+			ReportBindingSource = new System.Windows.Forms.BindingSource(components);
+			reportViewer1 = new Microsoft.Reporting.WinForms.ReportViewer();
+			((ISupportInitialize) (DetailBindingSource)).BeginInit();
+			((ISupportInitialize) (ReportBindingSource)).BeginInit();
+			SuspendLayout();
+			DetailBindingSource.DataMember = "Permits";
+			DetailBindingSource.DataSource = typeof(Reports);
+			reportViewer1.Dock = System.Windows.Forms.DockStyle.Fill;
+			reportViewer1.LocalReport.ReportEmbeddedResource = "FIRE.Reports.Report_Permits.rdlc";
+			reportViewer1.Location = new System.Drawing.Point(0, 0);
+			reportViewer1.Name = "reportViewer1";
+			reportViewer1.Size = new System.Drawing.Size(499, 259);
+			reportViewer1.TabIndex = 0;
+			reportViewer1.RenderingComplete += new Microsoft.Reporting.WinForms.RenderingCompleteEventHandler(reportViewer1_RenderingComplete);
+			reportViewer1.RenderingBegin += new CancelEventHandler(reportViewer1_RenderingBegin);
+			AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+			AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+			ClientSize = new System.Drawing.Size(499, 259);
+			Controls.Add(reportViewer1);
+			Name = "Report_Permits";
+			ShowIcon = false;
+			ShowInTaskbar = false;
+			Text = "Report: Permits";
+			FormClosed += new System.Windows.Forms.FormClosedEventHandler(Report_Permits_FormClosed);
+			Load += new EventHandler(Report_Permits_Load);
+			((ISupportInitialize) (DetailBindingSource)).EndInit();
+			((ISupportInitialize) (ReportBindingSource)).EndInit();
+			ResumeLayout(false);
+		}
+
+		private IContainer components;
+		private Microsoft.Reporting.WinForms.ReportViewer reportViewer1;
+		private System.Windows.Forms.BindingSource ReportBindingSource;
+		private System.Windows.Forms.BindingSource DetailBindingSource;
+	}
+}
