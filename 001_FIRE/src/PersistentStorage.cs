@@ -3,8 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.IO;
 
-using Tools;
-using Tools.Data;
+using static FIRE.Tools;
 
 using FIRE;
 
@@ -255,7 +254,7 @@ namespace FIRE
                             else 
                             {
                                 MessageBox.Show($"An incompatible settings file (version {fFileVersion}) has been found.  F.I.R.E. is unable to continue.","Incompatible Settings File");
-                                throw Tools.Exception.CreateException("StorageSettings.cs","Populate()",SeverityLevel.Critical,LogLevel.Event,"incompatible settings file");
+                                throw FIRE.Exception.CreateException("StorageSettings.cs","Populate()",SeverityLevel.Critical,LogLevel.Event,"incompatible settings file");
                             }
                         }
                     }
@@ -309,7 +308,7 @@ namespace FIRE
 
                 if (strBadProps.Length > 0)
                 {
-                    throw Tools.Exception.CreateException("StorageSettings.cs", "ValidateData()", SeverityLevel.Critical, LogLevel.Event, $"Invalid settings file: {strBadProps}");
+                    throw FIRE.Exception.CreateException("StorageSettings.cs", "ValidateData()", SeverityLevel.Critical, LogLevel.Event, $"Invalid settings file: {strBadProps}");
                 }
             }
             catch (System.Exception)

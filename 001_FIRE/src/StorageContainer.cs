@@ -49,6 +49,16 @@ namespace FIRE
             DBType TypeSpecifier(DBTypeName TheType);
         }
 
+        /// <summary>
+        /// Marks the desktop (file) database container.
+        /// </summary>
+        public interface IMSAccessContainer { }
+
+        /// <summary>
+        /// Marks the database server container.
+        /// </summary>
+        public interface ISqlServerContainer { }
+
         #region Static Properties
 
         // Must search for types dynamically

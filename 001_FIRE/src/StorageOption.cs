@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using StorageContainer;
+using static FIRE.StorageContainer;
 
 namespace FIRE
 {

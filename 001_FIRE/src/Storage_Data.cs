@@ -8,13 +8,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Data.OleDb;
-using FIRE_Library;
 using System.Linq;
-using StorageContainer;
-using StorageContainer.Attributes;
-using static FIRETypes.Debug;
-using static FIRETypes.EventLog;
-using static FIRETypes.Logic;
+using static FIRE.StorageContainer;
 using FIRETypes;
 using Int = System.Int64;
 

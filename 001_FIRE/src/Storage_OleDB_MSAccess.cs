@@ -7,8 +7,8 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ADOX;
-using StorageContainer;
-using Tools;
+using static FIRE.StorageContainer;
+using static FIRE.Tools;
 
 namespace FIRE
 {

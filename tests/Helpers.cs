@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace FIRE.Tests
+{
+    /// <summary>
+    /// What the tests share: the program folder, a fresh Access storage as the program opens it,
+    /// and answers for the dialogs the code under test shows.
+    /// </summary>
+    internal static class Helpers
+    {
+        internal static string BinDirectory
+        {
+            get { return Path.GetDirectoryName(typeof(Helpers).Assembly.Location); }
+        }
+
+        /// <summary>
+        /// Runs Action while answering each modal window it opens, in turn, with the given results;
+        /// the titles of the windows answered are returned.
+        /// </summary>
+        internal static List<string> Answer(Action Action, params DialogResult[] Results)
+        {
+            List<string> titles = new List<string>();
+            Queue<DialogResult> answers = new Queue<DialogResult>(Results);
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                if (dialog != null && answers.Count > 0)
+                {
+                    titles.Add(dialog.Text);
+                    dialog.DialogResult = answers.Dequeue();
+                }
+            };
+            timer.Start();
+            try
+            {
+                Action();
+            }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+            return titles;
+        }
+
+        /// <summary>
+        /// Starts the program's shared state on a new, empty Access storage: settings first (the
+        /// first run asks for the storage type), then the storage, then the type values.
+        /// </summary>
+        internal static Storage_Data NewAccessStorage()
+        {
+            Tools.Pathing._InstallingPath = BinDirectory;
+            File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "FIRE.bin"));
+            File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "Fires.accdb"));
+            Answer(Global.Initialize, DialogResult.OK);
+            Global.g_CurrentBase.InitializeMyStorage(false);
+            Global.g_InitializeSettings();
+            return Global.g_CurrentBase.CurrentDataStorage;
+        }
+
+        internal static Bitmap Picture(Color color)
+        {
+            Bitmap b = new Bitmap(4, 3);
+            using (Graphics g = Graphics.FromImage(b))
+                g.Clear(color);
+            return b;
+        }
+
+        internal static Color Pixel(Image image)
+        {
+            return ((Bitmap)image).GetPixel(1, 1);
+        }
+    }
+}
