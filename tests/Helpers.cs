@@ -57,6 +57,10 @@ namespace FIRE.Tests
         internal static Storage_Data NewAccessStorage()
         {
             Tools.Pathing._InstallingPath = BinDirectory;
+            // The settings object writes its file when finalized; one that is replaced must be
+            // disposed, as the program does, or it would write over the new file.
+            if (Global.g_Settings != null)
+                Global.g_Settings.Dispose();
             File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "FIRE.bin"));
             File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "Fires.accdb"));
             Answer(Global.Initialize, DialogResult.OK);

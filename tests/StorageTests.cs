@@ -91,5 +91,55 @@ namespace FIRE.Tests
             Assert.Null(s.aGetNextDeleted(deleted));
             s.EndSequence();
         }
+    
+        [Fact]
+        public void PicturesRoundTripAndHidingSettingsAndOwnerDataSurviveReopening()
+        {
+            Storage_Data s = Helpers.NewAccessStorage();
+            BoundBookEntry e = NewEntry(s, "S-3", RowID.Parse("FFL00"));
+            object[] added = s.bbAddPicture(e.Id, Helpers.Picture(Color.Green));
+            Assert.Equal(1, s.imgCount());
+            Assert.Equal(added[0], s.bbGetImageList(e.Id).Single().Id);
+            Assert.Equal(Color.Green.ToArgb(), Helpers.Pixel(s.bbGetImageFile(added[0])).ToArgb());
+            object receiptId = s.bbAddDeleteReceipt(e.Id, null, Helpers.Picture(Color.Yellow));
+            Assert.Equal(receiptId, s.bbGetById(e.Id).ReceiptImageId);
+            Assert.Equal(Color.Yellow.ToArgb(), Helpers.Pixel(s.bbGetReceiptImage(receiptId)).ToArgb());
+            Assert.True(s.bbDeleteReceipt(e.Id, receiptId));
+            Assert.Null(s.bbGetById(e.Id).ReceiptImageId);
+
+            Assert.True(s.fflNew("01", new DateTime(2031, 1, 1), "9-99", "Shop", "2 Main St", "", null));
+            RowID ffl = Storage_Data.LastIDStored;
+            s.fflHideId(ffl, true);
+            s.sSetShowFFL(false);
+            s.sOwnerDataSave("Owner", new Address("1 Main St", "", "Austin", "TX", "78701"), "555-1234", "TX-1", "Acme");
+            Assert.True(s.Close(true));
+
+            Global.g_CurrentBase.InitializeMyStorage(false);
+            s = Global.g_CurrentBase.CurrentDataStorage;
+            Assert.True(s.fflHidden(ffl));
+            Assert.False(s.ShowFFL);
+            Assert.True(s.OwnerDataExists);
+            Assert.Equal("Owner" + Environment.NewLine + "1 Main St" + Environment.NewLine + "Austin, TX 78701", s.OwnersData.NameAddr);
+        }
+
+        [Fact]
+        public void UpdateFileStoresItsTypeValuesAfterTheBackupQuestion()
+        {
+            Storage_Data s = Helpers.NewAccessStorage();
+            string file = Path.Combine(Helpers.BinDirectory, "..", "tests", "data", "update.dat");
+            bool stopped = true;
+            Helpers.Answer(() => stopped = s.Update(file), System.Windows.Forms.DialogResult.Yes);
+            Assert.False(stopped);
+            Assert.False(s.sFATypesRead().ContainsKey("6"));
+
+            bool applied = false;
+            Helpers.Answer(() => applied = s.Update(file), System.Windows.Forms.DialogResult.No);
+            Assert.True(applied);
+            FAType muzzleloader = (FAType)s.sFATypesRead()["6"];
+            Assert.Equal("Muzzleloader", muzzleloader.m_Description);
+            Assert.Equal(FATypes.Types.Type1, muzzleloader.m_Type);
+            Assert.Equal(9, s.sFFLTypesCount());
+            Assert.Contains("Collector of Curios and Relics", Enumerable.Range(0, 9).Select(i => s.sFFLTypesRead()[i, 2]));
+        }
     }
 }

@@ -387,7 +387,7 @@ namespace FIRE
 
             myReader.Close();
             WriteToLog("Backup closed");
-            LogStream.Close();
+            if (LogStream != null) LogStream.Close();
         }
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace FIRE
             // Close the file
             myWriter.Close();
             WriteToLog("Backup file closed");
-            LogStream.Close();
+            if (LogStream != null) LogStream.Close();
         }
 
         #endregion

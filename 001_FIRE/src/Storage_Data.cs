@@ -691,7 +691,7 @@ namespace FIRE
                         // Only "2000" records are acted on. Any other four-character type is
                         // passed over, and only its type field is consumed.
                         case "2000":
-                            ProcessDataSection();
+                            Success = ProcessDataSection(theFile) && Success;
 
                             break;
                     }
@@ -711,8 +711,27 @@ namespace FIRE
             var Rows = int.Parse(new string(theFile.ReadChars(10)));
         }
 
-        private void ProcessDataSection()
+        /// <summary>
+        /// A "2000" record stores one type value. Its fixed-width fields follow the record type:
+        /// kind (1: F firearm type, L licence type), id (10), firearm class (10: Type1, Type2 or
+        /// blank) and description (60), each padded with blanks. An unknown kind is not stored.
+        /// </summary>
+        private bool ProcessDataSection(BinaryReader theFile)
         {
+            var kind = new string(theFile.ReadChars(1));
+            var id = new string(theFile.ReadChars(10)).Trim();
+            var faClass = new string(theFile.ReadChars(10)).Trim();
+            var description = new string(theFile.ReadChars(60)).Trim();
+
+            switch (kind)
+            {
+                case "F":
+                    return sFATypeAddUpdate(id, description, FATypes.Parse(faClass));
+                case "L":
+                    return sFFLTypeAddUpdate(id, description);
+                default:
+                    return false;
+            }
         }
 
 #endregion
