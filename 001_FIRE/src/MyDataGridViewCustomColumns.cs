@@ -22,3 +22,52 @@ namespace MyDataGridViewCustomColumns
         };
     }
 }
+
+namespace MyDataGridViewCustomColumns
+{
+    using System;
+    using System.Globalization;
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// A column of dates shown as short dates; an edit that is not a date is refused.
+    /// </summary>
+    public class CalendarColumn : DataGridViewColumn
+    {
+        public CalendarColumn() : base(new CalendarCell()) { }
+    }
+
+    public class CalendarCell : DataGridViewTextBoxCell
+    {
+        public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle,
+                                                   System.ComponentModel.TypeConverter formattedValueTypeConverter,
+                                                   System.ComponentModel.TypeConverter valueTypeConverter)
+        {
+            return DateTime.Parse(Convert.ToString(formattedValue), CultureInfo.CurrentCulture).ToShortDateString();
+        }
+    }
+
+    /// <summary>
+    /// A choice of the licence types the storage holds, by their formal names.
+    /// </summary>
+    public class FFLColumn : DataGridViewComboBoxColumn
+    {
+        public FFLColumn()
+        {
+            if (FIRE.Global.FFLTypes != null)
+                FIRE.Global.LoadTypeCombo(this);
+        }
+    }
+
+    /// <summary>
+    /// A choice of the states, by name.
+    /// </summary>
+    public class StateColumn : DataGridViewComboBoxColumn
+    {
+        public StateColumn()
+        {
+            for (int s = 0; s < Data.States.GetLength(0); s++)
+                Items.Add(Data.States[s, 0]);
+        }
+    }
+}

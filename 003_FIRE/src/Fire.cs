@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using clsCommon;
 using FIRETypes;
 using FIRE.Interfaces;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Tools;
+using static FIRE.Tools;
 using FIRE.Interfaces;
 
 namespace FIRE

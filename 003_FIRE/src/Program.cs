@@ -1,4 +1,3 @@
-using clsCommon;
 using System;
 using System.Windows.Forms;
 

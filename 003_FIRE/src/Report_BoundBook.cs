@@ -3,9 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.Reporting;
 using FIRE;
-using STAN = FIRETypes.STAN;
-using Log;
-using Tools;
+using static FIRE.Tools;
 using FIRETypes;
 
 namespace FIRE

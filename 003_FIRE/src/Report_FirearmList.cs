@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using FIRETypes;
-using STAN = FIRETypes.STAN;
 using System.ComponentModel;
 
 namespace FIRE

@@ -1,8 +1,7 @@
 using System;
 using System.ComponentModel;
 using Microsoft.Reporting;
-using Log;
-using Tools;
+using static FIRE.Tools;
 
 namespace FIRE
 {

@@ -3,8 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.Reporting.WinForms;
-using STAN = FIRETypes.STAN;
-using Tools;
+using static FIRE.Tools;
 
 namespace FIRE
 {

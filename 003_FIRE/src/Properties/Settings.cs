@@ -1,5 +1,4 @@
 using System.Configuration;
-using Log;
 
 namespace FIRE.Properties
 {
