@@ -34,7 +34,13 @@ namespace FIRE.Tests
                 if (dialog != null && answers.Count > 0)
                 {
                     titles.Add(dialog.Text);
-                    dialog.DialogResult = answers.Dequeue();
+                    DialogResult answer = answers.Dequeue();
+                    // A file dialog takes its answer only from its own buttons.
+                    IButtonControl button = answer == DialogResult.OK ? dialog.AcceptButton : null;
+                    if (button != null)
+                        button.PerformClick();
+                    else
+                        dialog.DialogResult = answer;
                 }
             };
             timer.Start();
