@@ -20,21 +20,23 @@ namespace FIRE.Tests
         }
 
         /// <summary>
-        /// Runs Action while answering each modal window it opens, in turn, with the given results;
-        /// the titles of the windows answered are returned.
+        /// Runs Action while answering each modal window it opens, in turn, with the given answers:
+        /// a DialogResult, or a function that works the window and gives the result. The titles of
+        /// the windows answered are returned.
         /// </summary>
-        internal static List<string> Answer(Action Action, params DialogResult[] Results)
+        internal static List<string> Answer(Action Action, params object[] Answers)
         {
             List<string> titles = new List<string>();
-            Queue<DialogResult> answers = new Queue<DialogResult>(Results);
+            Queue<object> answers = new Queue<object>(Answers);
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => !f.IsDisposed && f.Modal && f.Visible);
                 if (dialog != null && answers.Count > 0)
                 {
                     titles.Add(dialog.Text);
-                    DialogResult answer = answers.Dequeue();
+                    object next = answers.Dequeue();
+                    DialogResult answer = next is DialogResult ? (DialogResult)next : ((Func<Form, DialogResult>)next)(dialog);
                     // A file dialog takes its answer only from its own buttons.
                     IButtonControl button = answer == DialogResult.OK ? dialog.AcceptButton : null;
                     if (button != null)
@@ -73,6 +75,14 @@ namespace FIRE.Tests
             Global.g_CurrentBase.InitializeMyStorage(false);
             Global.g_InitializeSettings();
             return Global.g_CurrentBase.CurrentDataStorage;
+        }
+
+        /// <summary>
+        /// A private member of a window, such as its grid or a menu item.
+        /// </summary>
+        internal static T Field<T>(object Target, string Name)
+        {
+            return (T)Target.GetType().GetField(Name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Target);
         }
 
         internal static Bitmap Picture(Color color)

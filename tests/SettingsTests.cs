@@ -13,7 +13,7 @@ namespace FIRE.Tests
             get { return Path.Combine(Tools.Pathing.AppDataDirectory, "FIRE.bin"); }
         }
 
-        private static System.Collections.Generic.List<string> Start(params DialogResult[] answers)
+        private static System.Collections.Generic.List<string> Start(params object[] answers)
         {
             Tools.Pathing._InstallingPath = Helpers.BinDirectory;
             if (Global.g_Settings != null)
