@@ -37,6 +37,8 @@ namespace FIRE.Tests
                 Global.g_Settings.Dispose();
             File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "FIRE.bin"));
             File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "Fires.accdb"));
+            // A new process has no storage yet.
+            Global.g_CurrentBase.SetCurrentDataStorage(null);
 
             Fire fire = new Fire();
             Assert.Equal(new[] { "Storage Selection" }, Helpers.Answer(Global.Initialize, DialogResult.OK));
