@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -75,6 +76,46 @@ namespace FIRE.Tests
             Assert.Equal(Fire.RestoreStatus.Errored, fire.restoreStatus);
             Assert.False(result);
             Assert.Equal(4, Global.g_CurrentBase.CurrentDataStorage.bbCount());
+            fire.Close();
+        }
+
+        [Fact]
+        public void BackupFromTheMenuIsReadBackByRestoreAndTheUpdateSwitchAppliesAnUpdateFile()
+        {
+            Fire fire = RestoredSample();
+            string file = Path.Combine(Path.GetTempPath(), "fire-menu-backup-" + DateTime.Now.Ticks + ".fbk");
+            fire.saveFileDialog.FileName = file;
+            Helpers.Answer(() => fire.backupToolStripMenuItem.PerformClick(), DialogResult.OK, DialogResult.OK);
+            fire.Close();
+
+            Helpers.NewAccessStorage();
+            fire = new Fire();
+            fire.Show();
+            fire.openFileDialog.FileName = file;
+            Helpers.Answer(() => fire.restoreToolStripMenuItem.PerformClick(), DialogResult.OK, DialogResult.OK);
+            Assert.Equal(4, Global.g_CurrentBase.CurrentDataStorage.bbCount());
+            Assert.Equal(2, Global.g_CurrentBase.CurrentDataStorage.pCount());
+
+            fire.openFileDialog.FileName = Path.GetFullPath(Path.Combine(Helpers.BinDirectory, "..", "tests", "data", "update.dat"));
+            MethodInfo doDataUpdate = typeof(Program).GetMethod("DoDataUpdate", BindingFlags.NonPublic | BindingFlags.Static);
+            List<string> asked = Helpers.Answer(() => doDataUpdate.Invoke(null, new object[] { fire }), DialogResult.OK, DialogResult.No);
+            Assert.Equal("Confirm", asked[1]);
+            Assert.Equal("Muzzleloader", Global.FADescription("6"));
+            fire.Close();
+        }
+
+        [Fact]
+        public void StorageSettingsShowTheSelectionAgainAndReopenTheChosenStorage()
+        {
+            Fire fire = RestoredSample();
+            Storage_Data before = Global.g_CurrentBase.CurrentDataStorage;
+            Assert.Equal(new[] { "Storage Selection" }, Helpers.Answer(() => fire.storageSettingsToolStripMenuItem_Click(fire, null), DialogResult.OK));
+            Assert.NotSame(before, Global.g_CurrentBase.CurrentDataStorage);
+            Assert.True(Global.g_CurrentBase.ValidStorage);
+            Assert.Equal(4, Global.g_CurrentBase.CurrentDataStorage.bbCount());
+
+            Helpers.Answer(() => fire.storageSettingsToolStripMenuItem_Click(fire, null), DialogResult.Cancel);
+            Assert.Equal(StorageContainer.ContainerTypes.MSAccess, Global.g_Settings.TheStorageType);
             fire.Close();
         }
     }

@@ -139,5 +139,39 @@ namespace FIRE.Tests
             Assert.True(list.IsDisposed);
             fire.Close();
         }
+
+        [Fact]
+        public void PermitListStoresEditsAndPicturesDeletesAndTellsTheOtherPermitLists()
+        {
+            Fire fire = FireTests.RestoredSample();
+            Permit_List list = Open<Permit_List>(fire, fire.permitListToolStripMenuItem);
+            Permit_List other = new Permit_List();
+            other.Show();
+            DataGridView grid = Helpers.Field<DataGridView>(list, "dataGridView");
+            DataGridView otherGrid = Helpers.Field<DataGridView>(other, "dataGridView");
+            object texas = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["colState"].Value == "Texas").Tag;
+
+            Edit(grid, "colNumber", grid.Rows.Cast<DataGridViewRow>().First(r => r.Tag.Equals(texas)).Index, "LTC-000001");
+            Application.DoEvents();
+            Assert.Equal("LTC-000001", Storage.pGetById(texas).Number);
+            Assert.Contains("LTC-000001", otherGrid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["colNumber"].Value));
+
+            int row = grid.Rows.Cast<DataGridViewRow>().First(r => r.Tag.Equals(texas)).Index;
+            Select(grid, row);
+            Click(list, "uploadImageToolStripMenuItem", (Func<Form, DialogResult>)(f => { ((ImageUpload)f).TheImage = Helpers.Picture(Color.Purple); return DialogResult.OK; }));
+            Assert.Equal(Color.Purple.ToArgb(), Helpers.Pixel(Storage.pGetImage(texas.ToString())).ToArgb());
+            Click(list, "zoomImageToolStripMenuItem", (Func<Form, DialogResult>)(f => DialogResult.Cancel));
+            Assert.NotNull(grid["colImage", row].Tag);
+            Click(list, "removeImageToolStripMenuItem");
+            Assert.Null(Storage.pGetImage(texas.ToString()));
+
+            Click(list, "deleteToolStripMenuItem");
+            Application.DoEvents();
+            Assert.Null(Storage.pGetById(texas));
+            Assert.Equal(1, grid.Rows.Count);
+            Assert.Equal(1, otherGrid.Rows.Count);
+            other.Close();
+            fire.Close();
+        }
     }
 }

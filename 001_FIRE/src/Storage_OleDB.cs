@@ -655,7 +655,7 @@ namespace FIRE
                     field = P(t, FieldName.Permit.ExpiredDate, Convert.ToDateTime(value));
                     break;
                 case "colState":
-                    field = P(t, FieldName.Permit.State, value.ToString());
+                    field = P(t, FieldName.Permit.State, StateCode(value.ToString()));
                     break;
                 case "colNumber":
                     field = P(t, FieldName.Permit.Number, value.ToString());
@@ -664,6 +664,20 @@ namespace FIRE
                     return false;
             }
             return Update(t, PermitKey(TheDataGrid.Rows[RowIndex].Tag), field);
+        }
+
+        /// <summary>
+        /// The code of a state the permit list shows by name; a code stays as it is.
+        /// </summary>
+        private static string StateCode(string State)
+        {
+            string[,] states = MyDataGridViewCustomColumns.Data.States;
+            for (int s = 1; s < states.GetLength(0); s++)
+            {
+                if (states[s, 0] == State)
+                    return states[s, 1];
+            }
+            return State;
         }
 
         public override bool pDelete(object Id)
