@@ -10,10 +10,10 @@ namespace FIRE
     /// </summary>
     public class Reports
     {
-        public readonly List<BoundBookEntry> BoundBook = new List<BoundBookEntry>();
-        public readonly List<Permit> Permits = new List<Permit>();
-        public readonly List<OwnerData> OwnersData = new List<OwnerData>();
-        public string SubTitle = string.Empty;
+        public List<BoundBookEntry> BoundBook { get; } = new List<BoundBookEntry>();
+        public List<Permit> Permits { get; } = new List<Permit>();
+        public List<OwnerData> OwnersData { get; } = new List<OwnerData>();
+        public string SubTitle { get; private set; } = string.Empty;
         private readonly System.Action load;
 
         /// <summary>
@@ -49,17 +49,16 @@ namespace FIRE
         }
 
         /// <summary>
-        /// The entries received under any licence of one type, such as "03".
+        /// The entries of one firearm type, by its id; an empty type gives every entry.
         /// </summary>
-        public Reports(string FFLTypeCode)
+        public Reports(string FirearmType)
         {
             load = () =>
             {
-                FFLTypes type = FFLType.Parse(FFLTypeCode);
-                SubTitle = FFLType.ToFormalName(type);
+                SubTitle = FirearmType.Length == 0 ? string.Empty : Global.FADescription(FirearmType);
                 for (BoundBookEntry e = Storage.bbGetFirst(); e != null; e = Storage.bbGetNext(e))
                 {
-                    if (e.Receipt.FFLType == type)
+                    if (FirearmType.Length == 0 || e.descType == FirearmType)
                         BoundBook.Add(e);
                 }
                 Storage.EndSequence();

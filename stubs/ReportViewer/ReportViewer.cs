@@ -95,47 +95,65 @@ namespace Microsoft.Reporting.WinForms
         }
 
         /// <summary>
-        /// The definition: the one loaded, else the embedded resource of that name in any loaded
-        /// assembly.
+        /// The definition: the one loaded, else the embedded resource of that name.
         /// </summary>
         internal XDocument Definition
         {
             get
             {
                 if (definition == null && ReportEmbeddedResource != null)
-                {
-                    foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-                    {
-                        if (a.IsDynamic)
-                            continue;
-                        using (Stream s = a.GetManifestResourceStream(ReportEmbeddedResource))
-                        {
-                            if (s != null)
-                                return definition = XDocument.Load(s);
-                        }
-                    }
-                    throw new FileNotFoundException("Report definition not found", ReportEmbeddedResource);
-                }
+                    definition = Embedded(ReportEmbeddedResource);
                 return definition;
             }
         }
 
         /// <summary>
-        /// Raises SubreportProcessing for every subreport that the definition names and returns
-        /// the data sources handed in, after the report's own.
+        /// A report definition embedded in any loaded assembly.
         /// </summary>
-        internal List<ReportDataSource> AllDataSources()
+        internal static XDocument Embedded(string name)
         {
-            List<ReportDataSource> all = new List<ReportDataSource>(DataSources);
-            foreach (XElement sub in Definition.Descendants().Where(e => e.Name.LocalName == "Subreport"))
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
-                XElement name = sub.Elements().FirstOrDefault(e => e.Name.LocalName == "ReportName");
-                SubreportProcessingEventArgs args = new SubreportProcessingEventArgs("FIRE.Reports." + name.Value + ".rdlc");
-                if (SubreportProcessing != null)
-                    SubreportProcessing(this, args);
-                all.AddRange(args.DataSources);
+                if (a.IsDynamic)
+                    continue;
+                using (Stream s = a.GetManifestResourceStream(name))
+                {
+                    if (s != null)
+                        return XDocument.Load(s);
+                }
             }
-            return all;
+            throw new FileNotFoundException("Report definition not found", name);
+        }
+
+        /// <summary>
+        /// The value of a parameter: the one set, else the definition's default.
+        /// </summary>
+        internal string ParameterValue(string name)
+        {
+            ReportParameter set = Parameters.FirstOrDefault(p => p.Name == name);
+            if (set != null)
+                return set.Value;
+            XElement definition = Elements(Definition, "ReportParameter").FirstOrDefault(e => (string)e.Attribute("Name") == name);
+            XElement value = definition == null ? null : Elements(definition, "Value").FirstOrDefault();
+            return value == null ? null : value.Value;
+        }
+
+        /// <summary>
+        /// Raises SubreportProcessing for a subreport the definition names and gives its
+        /// definition with the data sources handed in.
+        /// </summary>
+        internal XDocument Subreport(string name, out ReportDataSourceCollection sources)
+        {
+            SubreportProcessingEventArgs args = new SubreportProcessingEventArgs("FIRE.Reports." + name + ".rdlc");
+            if (SubreportProcessing != null)
+                SubreportProcessing(this, args);
+            sources = args.DataSources;
+            return Embedded(args.ReportPath);
+        }
+
+        internal static IEnumerable<XElement> Elements(XContainer parent, string localName)
+        {
+            return parent.Descendants().Where(e => e.Name.LocalName == localName);
         }
     }
 
@@ -194,11 +212,7 @@ namespace Microsoft.Reporting.WinForms
             {
                 foreach (ReportParameter p in LocalReport.Parameters)
                     page.Controls.Add(new Label { Name = "Parameter_" + p.Name, Text = p.Name + ": " + p.Value, AutoSize = true });
-                foreach (ReportDataSource ds in LocalReport.AllDataSources())
-                {
-                    page.Controls.Add(new Label { Text = ds.Name, AutoSize = true });
-                    page.Controls.Add(Grid(ds));
-                }
+                Render(LocalReport.Definition, LocalReport.DataSources);
             }
             catch (System.Exception e)
             {
@@ -210,9 +224,45 @@ namespace Microsoft.Reporting.WinForms
         }
 
         /// <summary>
-        /// The rows of one data source, a column for each public property of its items.
+        /// Shows a definition's titles and data sources, then each subreport that is not hidden.
         /// </summary>
-        private static DataGridView Grid(ReportDataSource ds)
+        private void Render(XDocument definition, IEnumerable<ReportDataSource> sources)
+        {
+            foreach (XElement text in LocalReport.Elements(definition, "TextRun").SelectMany(t => LocalReport.Elements(t, "Value")).Where(v => !v.Value.StartsWith("=")))
+                page.Controls.Add(new Label { Text = text.Value, AutoSize = true });
+            foreach (ReportDataSource ds in sources)
+            {
+                XElement dataSet = LocalReport.Elements(definition, "DataSet").FirstOrDefault(e => (string)e.Attribute("Name") == ds.Name);
+                string[] fields = dataSet == null ? null : LocalReport.Elements(dataSet, "DataField").Select(f => f.Value).ToArray();
+                page.Controls.Add(Grid(ds, fields));
+            }
+            foreach (XElement sub in LocalReport.Elements(definition, "Subreport"))
+            {
+                XElement hidden = LocalReport.Elements(sub, "Hidden").FirstOrDefault();
+                if (hidden != null && IsTrue(hidden.Value))
+                    continue;
+                ReportDataSourceCollection subSources;
+                XDocument subDefinition = LocalReport.Subreport(LocalReport.Elements(sub, "ReportName").First().Value, out subSources);
+                Render(subDefinition, subSources);
+            }
+        }
+
+        /// <summary>
+        /// A visibility expression: "true", or "=Parameters!Name.Value" of a parameter that is true.
+        /// </summary>
+        private bool IsTrue(string expression)
+        {
+            const string prefix = "=Parameters!";
+            if (expression.StartsWith(prefix))
+                expression = LocalReport.ParameterValue(expression.Substring(prefix.Length).Replace(".Value", string.Empty));
+            return string.Equals(expression, "true", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// The rows of one data source, a column for each field the data set names (for a data
+        /// source the definition does not name, each public property of its items).
+        /// </summary>
+        private static DataGridView Grid(ReportDataSource ds, string[] fields)
         {
             DataGridView grid = new DataGridView { Name = ds.Name, ReadOnly = true, AllowUserToAddRows = false, Width = 900, Height = 200 };
             IEnumerable rows = ds.Value is IEnumerable && !(ds.Value is string) ? (IEnumerable)ds.Value : new[] { ds.Value };
@@ -223,7 +273,9 @@ namespace Microsoft.Reporting.WinForms
                     continue;
                 if (columns == null)
                 {
-                    columns = row.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0 && p.PropertyType != typeof(byte[])).ToArray();
+                    columns = row.GetType().GetProperties()
+                                 .Where(p => p.GetIndexParameters().Length == 0 && (fields == null ? p.PropertyType != typeof(byte[]) : fields.Contains(p.Name)))
+                                 .ToArray();
                     foreach (PropertyInfo p in columns)
                         grid.Columns.Add(p.Name, p.Name);
                 }
