@@ -38,6 +38,7 @@ namespace FIRE
         {
             Text = "F.I.R.E. " + Global.g_Version;
             IsMdiContainer = true;
+            Size = new System.Drawing.Size(1200, 760);
             WindowState = FormWindowState.Maximized;
 
             ToolStripMenuItem file = new ToolStripMenuItem("&File");
