@@ -1,7 +1,8 @@
 // Stand-in for the Access database engine behind System.Data.OleDb (Mono's OleDb classes throw
 // "not implemented"). Every statement is handed to SQLite through Mono.Data.Sqlite; the Data
 // Source of the connection string is the SQLite file. Only the Access SQL forms that F.I.R.E.
-// sends are translated (see AccessSql below).
+// sends are translated (see AccessSql below). A connection to the SQLNCLI provider goes to the
+// SQL Server stand-in of SqlServer.cs.
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Text;
@@ -18,10 +19,15 @@ namespace System.Data.OleDb
     public class OleDbConnection : IDisposable
     {
         internal readonly SqliteConnection Sqlite;
+        internal readonly SqlServerStandIn Server;
 
         public OleDbConnection(string connectionString)
         {
-            Sqlite = new SqliteConnection("Version=3;Data Source=" + DataSource(connectionString));
+            bool server = SqlServerStandIn.IsServer(connectionString);
+            Sqlite = new SqliteConnection("Version=3;Data Source=" +
+                                          (server ? SqlServerStandIn.DataSource(connectionString) : DataSource(connectionString)));
+            if (server)
+                Server = new SqlServerStandIn(Sqlite);
         }
 
         /// <summary>
@@ -37,7 +43,12 @@ namespace System.Data.OleDb
 
         public void Open()
         {
-            OleDbCommand.Run(() => Sqlite.Open());
+            OleDbCommand.Run(() =>
+            {
+                Sqlite.Open();
+                if (Server != null)
+                    Server.Opened();
+            });
         }
 
         public void Close() { Sqlite.Close(); }
@@ -131,7 +142,7 @@ namespace System.Data.OleDb
         private SqliteCommand Prepare()
         {
             SqliteCommand cmd = Connection.Sqlite.CreateCommand();
-            cmd.CommandText = AccessSql.Translate(CommandText);
+            cmd.CommandText = AccessSql.Translate(Connection.Server == null ? CommandText : Connection.Server.Translate(CommandText));
             if (Transaction != null)
                 cmd.Transaction = Transaction.Sqlite;
             // Parameters are positional ("?"), so they go in unnamed and in order.

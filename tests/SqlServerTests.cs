@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using FIRETypes;
+using Xunit;
+
+namespace FIRE.Tests
+{
+    public class SqlServerTests
+    {
+        private static Control.ControlCollection Fields(Form selection)
+        {
+            return selection.Controls.OfType<GroupBox>().Single().Controls;
+        }
+
+        /// <summary>
+        /// Chooses SQL Server in the storage selection and fills its fields.
+        /// </summary>
+        private static Func<Form, DialogResult> ChooseServer(string server)
+        {
+            return f =>
+            {
+                ((ComboBox)f.Controls["cbType"]).SelectedIndex = 1;
+                Fields(f)["tbServer"].Text = server;
+                Fields(f)["tbDatabase"].Text = "Fire";
+                Fields(f)["tbLogin"].Text = "sa";
+                Fields(f)["tbPassword"].Text = "secret";
+                return DialogResult.OK;
+            };
+        }
+
+        private static string NewServerFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "fire-sqlserver-" + DateTime.Now.Ticks);
+            Environment.SetEnvironmentVariable("FIRE_SQLSERVER_DIR", folder);
+            return folder;
+        }
+
+        [Fact]
+        public void TheSelectionShowsTheServerFieldsFromTheSavedStringAndBuildsTheStringToSave()
+        {
+            Tools.Pathing._InstallingPath = Helpers.BinDirectory;
+            StorageTypeSelection selection = new StorageTypeSelection();
+            selection.SelectedType = StorageContainer.ContainerTypes.MSSqlServer;
+            selection.Parameters = "server=alpha;database=Fire;uid=sa;pwd=secret";
+            string[] shown = null;
+            Helpers.Answer(() => selection.ShowDialog(), (Func<Form, DialogResult>)(f =>
+            {
+                shown = new[] { "tbServer", "tbDatabase", "tbLogin", "tbPassword" }.Select(n => Fields(f)[n].Text).ToArray();
+                Fields(f)["tbServer"].Text = "beta";
+                return DialogResult.OK;
+            }));
+            Assert.Equal(new[] { "alpha", "Fire", "sa", "secret" }, shown);
+            Assert.Equal(StorageContainer.ContainerTypes.MSSqlServer, selection.SelectedType);
+            Assert.Equal("server=beta;database=Fire;uid=sa;pwd=secret", selection.Parameters);
+        }
+
+        [Fact]
+        public void OpeningCreatesTheDatabaseOnFirstUseVerifiesItNextTimeAndKeepsTheData()
+        {
+            string folder = NewServerFolder();
+            Helpers.NewAccessStorage();
+            Global.g_Settings.TheStorageType = StorageContainer.ContainerTypes.MSSqlServer;
+            Global.g_Settings.Parameters = "server=office;database=Fire;uid=sa;pwd=secret";
+            Assert.True(Global.g_CurrentBase.InitializeMyStorage(false));
+            Storage_Data s = Global.g_CurrentBase.CurrentDataStorage;
+            Assert.Equal(StorageContainer.ContainerTypes.MSSqlServer, s.MyStorageType);
+            Assert.True(File.Exists(Path.Combine(folder, "office.sqlite")));
+            Assert.True(s.IsVerified);
+            Assert.Equal(9, s.sFFLTypesCount());
+
+            Assert.True(s.fflNew("03", new DateTime(2030, 1, 1), "1-23-456", "Dealer", "1 Main St", "", Helpers.Picture(System.Drawing.Color.Red)));
+            RowID ffl = Storage_Data.LastIDStored;
+            Assert.True(s.pNew(new Permit(new DateTime(2021, 2, 3), new DateTime(2026, 2, 3), "TX", "P-1", null)));
+            Assert.True(s.bbNew(new bbDescription { Model = "1911", Serial = "S-1", Type = "3" }, new bbReceipt { Date = new DateTime(2020, 5, 1), FFLId = ffl, PurchasePrice = 650m }));
+            s.Close(true);
+
+            Assert.True(Global.g_CurrentBase.InitializeMyStorage(false));
+            s = Global.g_CurrentBase.CurrentDataStorage;
+            Assert.Equal("1-23-456", s.fflGetById(ffl).Number);
+            Assert.Equal("Texas", s.pGetFirst().State);
+            BoundBookEntry e = s.bbGetFirst();
+            s.EndSequence();
+            Assert.Equal(new DateTime(2020, 5, 1), e.Receipt.Date);
+            Assert.Equal("1-23-456", e.recFFLNumber);
+            Assert.Equal(9, s.sFFLTypesCount());
+        }
+
+        [Fact]
+        public void SwitchingFromAccessToSqlServerWithMigrationCopiesTheDataAcross()
+        {
+            NewServerFolder();
+            Fire fire = FireTests.RestoredSample();
+            Helpers.Answer(() => fire.storageSettingsToolStripMenuItem_Click(fire, null), ChooseServer("branch"), DialogResult.Yes);
+            Storage_Data s = Global.g_CurrentBase.CurrentDataStorage;
+            Assert.Equal(StorageContainer.ContainerTypes.MSSqlServer, s.MyStorageType);
+            Assert.Equal(4, s.bbCount());
+            Assert.Equal(2, s.fflCount());
+            Assert.Equal(2, s.pCount());
+            Assert.Equal("Lone Star Arms", s.OwnersData.Name);
+            Assert.Equal(new DateTime(2022, 11, 11), s.bbGetFirst().Receipt.Date);
+            s.EndSequence();
+            Assert.True(fire.fflListToolStripMenuItem.Enabled);
+            fire.Close();
+        }
+    }
+}
