@@ -24,13 +24,8 @@ namespace FIRE
             Button browse = new Button { Name = "btnBrowse", Text = "Browse..." };
             browse.SetBounds(10, 305, 90, 25);
             browse.Click += (s, e) => Browse();
-            Button ok = new Button { Name = "btnOK", Text = "OK", DialogResult = DialogResult.OK };
-            ok.SetBounds(250, 305, 75, 25);
-            Button cancel = new Button { Name = "btnCancel", Text = "Cancel", DialogResult = DialogResult.Cancel };
-            cancel.SetBounds(335, 305, 75, 25);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.AddRange(new Control[] { preview, browse, ok, cancel });
+            Controls.AddRange(new Control[] { preview, browse });
+            StorageTypeSelection.AddButtons(this, "OK", 305);
         }
 
         public Image TheImage
@@ -120,11 +115,23 @@ namespace FIRE
         private object Store(Image NewImage)
         {
             if (container is FFL)
-                return NewImage == null ? (Storage.fflDeleteImage(((FFL)container).Id) ? null : imageId) : Storage.fflUpdateImage(((FFL)container).Id, NewImage);
+            {
+                RowID ffl = ((FFL)container).Id;
+                if (NewImage != null)
+                    return Storage.fflUpdateImage(ffl, NewImage);
+                return Storage.fflDeleteImage(ffl) ? null : imageId;
+            }
             if (container is Permit)
-                return NewImage == null ? (Storage.pDeleteImage(((Permit)container).Id) ? null : imageId) : Storage.pUpdateImage(((Permit)container).Id, NewImage);
+            {
+                object permit = ((Permit)container).Id;
+                if (NewImage != null)
+                    return Storage.pUpdateImage(permit, NewImage);
+                return Storage.pDeleteImage(permit) ? null : imageId;
+            }
             RowID entry = ((BoundBookEntry)container).Id;
-            return NewImage == null ? (Storage.bbDeleteReceipt(entry, imageId) ? null : imageId) : Storage.bbAddDeleteReceipt(entry, imageId, NewImage);
+            if (NewImage != null)
+                return Storage.bbAddDeleteReceipt(entry, imageId, NewImage);
+            return Storage.bbDeleteReceipt(entry, imageId) ? null : imageId;
         }
 
         public void ChangeImage()

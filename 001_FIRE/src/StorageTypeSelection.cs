@@ -35,13 +35,8 @@ namespace FIRE
 
             gbParameters.SetBounds(10, 40, 420, 160);
 
-            Button ok = new Button { Name = "btnOK", Text = "OK", DialogResult = DialogResult.OK };
-            ok.SetBounds(270, 215, 75, 25);
-            Button cancel = new Button { Name = "btnCancel", Text = "Cancel", DialogResult = DialogResult.Cancel };
-            cancel.SetBounds(355, 215, 75, 25);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.AddRange(new Control[] { cbType, gbParameters, ok, cancel });
+            Controls.AddRange(new Control[] { cbType, gbParameters });
+            AddButtons(this, "OK", 215);
 
             Load += (s, e) => cbType.SelectedItem = options.FirstOrDefault(o => o.Type == SelectedType) ?? options.FirstOrDefault();
             FormClosing += (s, e) =>
@@ -49,6 +44,20 @@ namespace FIRE
                 if (DialogResult == DialogResult.OK)
                     Accept();
             };
+        }
+
+        /// <summary>
+        /// Puts a dialog's OK (with its own text) and Cancel buttons at its lower right.
+        /// </summary>
+        internal static void AddButtons(Form Dialog, string OkText, int Top)
+        {
+            Button ok = new Button { Name = "btnOK", Text = OkText, DialogResult = DialogResult.OK };
+            ok.SetBounds(Dialog.ClientSize.Width - 170, Top, 75, 25);
+            Button cancel = new Button { Name = "btnCancel", Text = "Cancel", DialogResult = DialogResult.Cancel };
+            cancel.SetBounds(Dialog.ClientSize.Width - 85, Top, 75, 25);
+            Dialog.AcceptButton = ok;
+            Dialog.CancelButton = cancel;
+            Dialog.Controls.AddRange(new Control[] { ok, cancel });
         }
 
         private StorageOption Selected
@@ -109,13 +118,8 @@ namespace FIRE
             cbWriteLog.Text = "Write a log file beside the " + action.ToLower() + " file";
             cbWriteLog.SetBounds(10, 65, 420, 24);
 
-            Button ok = new Button { Name = "btnOK", Text = action, DialogResult = DialogResult.OK };
-            ok.SetBounds(270, 95, 75, 25);
-            Button cancel = new Button { Name = "btnCancel", Text = "Cancel", DialogResult = DialogResult.Cancel };
-            cancel.SetBounds(355, 95, 75, 25);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.AddRange(new Control[] { message, cbWriteLog, ok, cancel });
+            Controls.AddRange(new Control[] { message, cbWriteLog });
+            StorageTypeSelection.AddButtons(this, action, 95);
         }
 
         public bool WriteLog

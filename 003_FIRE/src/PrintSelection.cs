@@ -34,13 +34,8 @@ namespace FIRE
             lbEntries.SetBounds(10, 30, 600, 200);
             Label permits = new Label { Text = "Permits", AutoSize = true, Location = new Point(10, 240) };
             lbPermits.SetBounds(10, 260, 600, 110);
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-            ok.SetBounds(450, 385, 75, 25);
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            cancel.SetBounds(535, 385, 75, 25);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.AddRange(new Control[] { entries, lbEntries, permits, lbPermits, ok, cancel });
+            Controls.AddRange(new Control[] { entries, lbEntries, permits, lbPermits });
+            StorageTypeSelection.AddButtons(this, "OK", 385);
 
             FormClosing += (s, e) =>
             {
