@@ -64,9 +64,7 @@ namespace FIRE.Tests
             BoundBookEntry e = NewEntry(s, "S-9", RowID.Parse("FFL00"));
             bbDisposition sold = new bbDisposition { Type = RecipientType.Types.NonLicensed, Date = new DateTime(2021, 1, 2), NameAddrLicNo = "Buyer", SalePrice = 700m, DOB = new DateTime(1980, 3, 4) };
             e.Description.Model = "1911A1";
-            Assert.True(s.bbUpdate(e.Id, e.Description, e.Receipt, sold, "sold"));
-
-            BoundBookEntry stored = s.bbGetById(e.Id);
+            BoundBookEntry stored = s.bbUpdate((object)e.Id.Id, e.Description, e.Receipt, sold, "sold");
             Assert.True(stored.disDisposed && stored.HasAudits);
             Assert.Equal("1911A1", stored.descModel);
             Assert.Equal(700m, stored.disPrice);

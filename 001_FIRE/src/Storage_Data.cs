@@ -122,24 +122,25 @@ namespace FIRE
                                        string Reason
                                       )
         {
-            // Both branches only check that the id is convertible and then discard the result. The
-            // call below is made with the original object.
+            // A string id is parsed and any other value must be a RowID. The entry as stored after
+            // the update comes back, or null when it was not stored.
+            RowID eId;
             switch (Id) {
                 case string _:
-                    RowID eId = RowID.Parse(Id);
+                    eId = RowID.Parse(Id);
                     break;
                 default:
-                    _ = (RowID) Id;
+                    eId = (RowID) Id;
                     break;
             }
 
             return bbUpdate(
-                            Id,
+                            eId,
                             Description,
                             Receipt,
                             Disposition,
                             Reason
-                           );
+                           ) ? bbGetById(eId) : null;
         }
 
         public bool bbDelete(
