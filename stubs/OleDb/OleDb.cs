@@ -86,23 +86,9 @@ namespace System.Data.OleDb
             ParameterName = name;
             OleDbType = dataType;
         }
-
-        public OleDbParameter(string name, object value)
-        {
-            ParameterName = name;
-            Value = value;
-        }
     }
 
-    public class OleDbParameterCollection : List<OleDbParameter>
-    {
-        public OleDbParameter AddWithValue(string name, object value)
-        {
-            OleDbParameter p = new OleDbParameter(name, value);
-            Add(p);
-            return p;
-        }
-    }
+    public class OleDbParameterCollection : List<OleDbParameter> { }
 
     public class OleDbCommand : IDisposable
     {
@@ -180,7 +166,6 @@ namespace System.Data.OleDb
         public void Close() { reader.Close(); }
         public void Dispose() { reader.Dispose(); }
         public bool HasRows { get { return reader.HasRows; } }
-        public int FieldCount { get { return reader.FieldCount; } }
         public int VisibleFieldCount { get { return reader.VisibleFieldCount; } }
         public int GetOrdinal(string name) { return reader.GetOrdinal(name); }
         public string GetName(int i) { return reader.GetName(i); }
@@ -192,7 +177,6 @@ namespace System.Data.OleDb
         public bool GetBoolean(int i) { return reader.GetBoolean(i); }
         public decimal GetDecimal(int i) { return reader.GetDecimal(i); }
         public long GetInt64(int i) { return reader.GetInt64(i); }
-        public int GetInt32(int i) { return reader.GetInt32(i); }
         public object this[int i] { get { return reader[i]; } }
         public object this[string name] { get { return reader[name]; } }
     }

@@ -89,11 +89,6 @@ namespace Microsoft.Reporting.WinForms
             }
         }
 
-        public void SetParameters(IEnumerable<ReportParameter> parameters)
-        {
-            SetParameters(parameters.ToArray());
-        }
-
         /// <summary>
         /// The definition: the one loaded, else the embedded resource of that name.
         /// </summary>
