@@ -59,6 +59,28 @@ namespace FIRE.Tests
         }
 
         [Fact]
+        public void ACancelledFirstStartSaysSoOnceOpensWithoutDataMenusAndStorageSettingsThenSetUpAWorkingStorage()
+        {
+            Tools.Pathing._InstallingPath = Helpers.BinDirectory;
+            if (Global.g_Settings != null)
+                Global.g_Settings.Dispose();
+            File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "FIRE.bin"));
+            Global.g_CurrentBase.SetCurrentDataStorage(null);
+
+            Fire fire = new Fire();
+            Helpers.Answer(Global.Initialize, DialogResult.Cancel);
+            Assert.Equal(new[] { "Initialize Storage" }, Helpers.Answer(fire.Show, DialogResult.OK, DialogResult.OK, DialogResult.OK));
+            Assert.False(fire.restoreToolStripMenuItem.Enabled);
+
+            Assert.Equal(new[] { "Storage Selection", "Storage Settings" },
+                         Helpers.Answer(() => fire.storageSettingsToolStripMenuItem_Click(fire, null), DialogResult.OK, DialogResult.Yes, DialogResult.OK));
+            fire.openFileDialog.FileName = Sample;
+            Helpers.Answer(() => fire.restoreToolStripMenuItem.PerformClick(), DialogResult.OK, DialogResult.OK);
+            Assert.Equal(4, Global.g_CurrentBase.CurrentDataStorage.bbCount());
+            fire.Close();
+        }
+
+        [Fact]
         public void RestoreTellsRestoredAbortedOrErroredAsTheRestoreSwitchReadsIt()
         {
             Fire fire = RestoredSample();

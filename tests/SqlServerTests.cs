@@ -17,7 +17,7 @@ namespace FIRE.Tests
         /// <summary>
         /// Chooses SQL Server in the storage selection and fills its fields.
         /// </summary>
-        private static Func<Form, DialogResult> ChooseServer(string server)
+        internal static Func<Form, DialogResult> ChooseServer(string server)
         {
             return f =>
             {
@@ -102,6 +102,24 @@ namespace FIRE.Tests
             Assert.Equal(new DateTime(2022, 11, 11), s.bbGetFirst().Receipt.Date);
             s.EndSequence();
             Assert.True(fire.fflListToolStripMenuItem.Enabled);
+            fire.Close();
+        }
+
+        [Fact]
+        public void TheResetStorageSettingsSwitchCopiesTheDataAsTheMenuDoes()
+        {
+            NewServerFolder();
+            FireTests.RestoredSample().Close();
+            // A new start: the settings are read again and no storage is open yet.
+            Global.g_CurrentBase.CurrentDataStorage.Close(true);
+            Global.g_CurrentBase.SetCurrentDataStorage(null);
+            Global.g_Settings.Dispose();
+            Fire fire = new Fire();
+            Global.Initialize();
+
+            Helpers.Answer(() => fire.storageSettingsToolStripMenuItem_Click(fire, null), ChooseServer("annex"), DialogResult.Yes);
+            Assert.Equal(StorageContainer.ContainerTypes.MSSqlServer, Global.g_CurrentBase.CurrentDataStorage.MyStorageType);
+            Assert.Equal(4, Global.g_CurrentBase.CurrentDataStorage.bbCount());
             fire.Close();
         }
     }

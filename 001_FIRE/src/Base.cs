@@ -84,7 +84,14 @@ namespace FIRE
             if (DataStorage != null)
                 DataStorage.Close(true);
 
-            result = StorageContainer.CreateTheStorage(type);
+            try
+            {
+                result = StorageContainer.CreateTheStorage(type);
+            }
+            catch (Exception)
+            {
+                // No storage class for this type (none was chosen yet): the result stays null.
+            }
 
             return result;
         }

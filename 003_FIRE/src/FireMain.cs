@@ -93,18 +93,19 @@ namespace FIRE
         /// </summary>
         private void OpenStorage()
         {
-            if (Global.g_CurrentBase.ValidStorage)
+            if (UpdateMenus())
                 Global.g_InitializeSettings();
-            UpdateMenus();
         }
 
         /// <summary>
         /// Enables what the stored data allows, and lists a Bound Book report for each licence.
+        /// The storage is asked for once (a missing one says so each time it is asked for); the
+        /// result tells whether it is open.
         /// </summary>
-        internal void UpdateMenus()
+        internal bool UpdateMenus()
         {
             bool valid = Global.g_CurrentBase.ValidStorage;
-            Storage_Data storage = Global.g_CurrentBase.CurrentDataStorage;
+            Storage_Data storage = valid ? Global.g_CurrentBase.CurrentDataStorage : null;
             bool entries = valid && storage.bbCount() > 0;
             bool permits = valid && storage.pCount() > 0;
             backupToolStripMenuItem.Enabled = restoreToolStripMenuItem.Enabled = updateToolStripMenuItem.Enabled = valid;
@@ -127,6 +128,7 @@ namespace FIRE
             }
             boundBookToolStripMenuItem.Enabled = boundBookToolStripMenuItem.DropDownItems.Count > 0;
             UpdateToolBarStati();
+            return valid;
         }
 
         internal void UpdateToolBarStati()
@@ -212,6 +214,10 @@ namespace FIRE
         /// </summary>
         internal void storageSettingsToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            // The /resetstoragesettings switch comes here before Load has opened the storage: open
+            // it first, so that its data can be copied.
+            if (!Visible)
+                OpenStorage();
             StorageTypeSelection sts = new StorageTypeSelection();
             sts.SelectedType = Global.g_Settings.TheStorageType;
             sts.Parameters = Global.g_Settings.Parameters;
