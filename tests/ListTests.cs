@@ -123,6 +123,27 @@ namespace FIRE.Tests
         }
 
         [Fact]
+        public void OkInUploadImageWithNoPictureChosenStoresNothingInEitherList()
+        {
+            Fire fire = FireTests.RestoredSample();
+            FFL_List ffls = Open<FFL_List>(fire, fire.fflListToolStripMenuItem);
+            DataGridView grid = Helpers.Field<DataGridView>(ffls, "dataGridView");
+            Select(grid, 1);
+            Click(ffls, "updateImageToolStripMenuItem", DialogResult.OK);
+            Assert.Null(Storage.fflGetImage(((RowID)grid.Rows[1].Tag).Id));
+            Assert.Null(grid["colImage", 1].Tag);
+
+            Permit_List permits = Open<Permit_List>(fire, fire.permitListToolStripMenuItem);
+            grid = Helpers.Field<DataGridView>(permits, "dataGridView");
+            int row = grid.Rows.Cast<DataGridViewRow>().First(r => r.Cells["colImage"].Tag == null).Index;
+            Select(grid, row);
+            Click(permits, "uploadImageToolStripMenuItem", DialogResult.OK);
+            Assert.Null(Storage.pGetImage(grid.Rows[row].Tag.ToString()));
+            Assert.Null(grid["colImage", row].Tag);
+            fire.Close();
+        }
+
+        [Fact]
         public void AListLeftWithNothingToShowSaysSoAndCloses()
         {
             Helpers.NewAccessStorage();

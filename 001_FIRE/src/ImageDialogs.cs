@@ -6,7 +6,8 @@ using FIRETypes;
 namespace FIRE
 {
     /// <summary>
-    /// Picks a picture from a file; TheImage is the picture chosen, or the one handed in.
+    /// Picks a picture from a file; TheImage is the picture chosen, or the one handed in. With no
+    /// picture the dialog ends as cancelled.
     /// </summary>
     public class ImageUpload : Form
     {
@@ -26,6 +27,12 @@ namespace FIRE
             browse.Click += (s, e) => Browse();
             Controls.AddRange(new Control[] { preview, browse });
             StorageTypeSelection.AddButtons(this, "OK", 305);
+            // OK with no picture is no upload: the callers store the picture that OK hands back.
+            FormClosing += (s, e) =>
+            {
+                if (DialogResult == DialogResult.OK && TheImage == null)
+                    DialogResult = DialogResult.Cancel;
+            };
         }
 
         public Image TheImage
@@ -139,7 +146,7 @@ namespace FIRE
             using (ImageUpload upload = new ImageUpload())
             {
                 upload.TheImage = picture.Image;
-                if (upload.ShowDialog(this) == DialogResult.OK && upload.TheImage != null)
+                if (upload.ShowDialog(this) == DialogResult.OK)
                 {
                     imageId = Store(upload.TheImage);
                     picture.Image = upload.TheImage;
