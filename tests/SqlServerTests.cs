@@ -88,6 +88,27 @@ namespace FIRE.Tests
         }
 
         [Fact]
+        public void EachDatabaseNamedKeepsItsOwnDataAndAnEmptyNameUsesTheServersDefault()
+        {
+            NewServerFolder();
+            Helpers.NewAccessStorage();
+            Global.g_Settings.TheStorageType = StorageContainer.ContainerTypes.MSSqlServer;
+            string[] databases = { "FireDB", "OtherDB", "" };
+            foreach (string database in databases)
+            {
+                Global.g_Settings.Parameters = "server=dbhost;database=" + database + ";uid=sa;pwd=secret";
+                Assert.True(Global.g_CurrentBase.InitializeMyStorage(false));
+                Assert.True(Global.g_CurrentBase.CurrentDataStorage.fflNew("03", new DateTime(2030, 1, 1), "N-" + database, database, "", "", null));
+            }
+            foreach (string database in databases)
+            {
+                Global.g_Settings.Parameters = "server=dbhost;database=" + database + ";uid=sa;pwd=secret";
+                Assert.True(Global.g_CurrentBase.InitializeMyStorage(false));
+                Assert.Equal("N-" + database, Global.g_CurrentBase.CurrentDataStorage.fflSortedList().Single().Number);
+            }
+        }
+
+        [Fact]
         public void SwitchingFromAccessToSqlServerWithMigrationCopiesTheDataAcross()
         {
             NewServerFolder();

@@ -67,10 +67,10 @@ namespace FIRE
             return rTableName;
         }
         /// <summary>
-        /// Fixed here, so the database named in the connection string is not the one used for table
-        /// names or the existence test.
+        /// The database named in the connection string (taken out of it when the connection is
+        /// made); empty when none is named.
         /// </summary>
-        public override string DatabaseName { get { return "Fire"; } }
+        public override string DatabaseName { get { return _DatabaseName; } }
         /// <summary>
         /// An empty database name counts as existing; a missing row, a differently named row or an
         /// OLE DB error counts as absent.

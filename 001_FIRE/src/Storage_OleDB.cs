@@ -129,10 +129,13 @@ namespace FIRE
         }
 
         /// <summary>
-        /// Selects the database on a server that holds several.
+        /// Selects the database on a server that holds several; with none named, the server's
+        /// default one stays in use.
         /// </summary>
         protected virtual bool UseDB()
         {
+            if (DatabaseName.Length == 0)
+                return true;
             try
             {
                 Exec(string.Format("USE [{0}]", DatabaseName));

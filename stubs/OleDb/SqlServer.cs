@@ -2,8 +2,9 @@
 // cannot be had here. Each server name is one SQLite file in the folder named by the
 // FIRE_SQLSERVER_DIR environment setting (else "SQL Server" in the local application data
 // folder). Its databases, schemas and tables are kept in catalog tables of that file, a
-// [database].[schema].[table] name becomes one table name, and the T-SQL that F.I.R.E. sends is
-// translated. Logins are not checked.
+// [database].[schema].[table] name becomes one table name (a [schema].[table] name is in the
+// database in use; before any USE, the login's default one, here nameless), and the T-SQL that
+// F.I.R.E. sends is translated. Logins are not checked.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -16,6 +17,7 @@ namespace System.Data.OleDb
     {
         private const RegexOptions Ignore = RegexOptions.IgnoreCase;
         private static readonly Regex ThreePartName = new Regex(@"\[([^\]]+)\]\.\[([^\]]+)\]\.\[([^\]]+)\]");
+        private static readonly Regex TwoPartName = new Regex(@"\[([^\]]+)\]\.\[([^\]]+)\]");
         private readonly SqliteConnection connection;
         private string database = string.Empty;
 
@@ -92,8 +94,8 @@ namespace System.Data.OleDb
             if (m.Success)
                 return "INSERT INTO sys_schemas (db, name) VALUES (" + Quote(database) + ", " + Quote(m.Groups[1].Value) + ")";
 
-            string result = ThreePartName.Replace(sql, "[$1.$2.$3]");
-            m = Regex.Match(sql, @"^\s*CREATE\s+TABLE\s+" + ThreePartName, Ignore);
+            string result = TwoPartName.Replace(ThreePartName.Replace(sql, "[$1.$2.$3]"), n => "[" + database + "." + n.Groups[1].Value + "." + n.Groups[2].Value + "]");
+            m = Regex.Match(result, @"^\s*CREATE\s+TABLE\s+\[([^\]]*)\.(\w+)\.([^\].]+)\]", Ignore);
             if (m.Success)
                 result += "; INSERT INTO sys_tables (db, name) VALUES (" + Quote(m.Groups[1].Value) + ", " + Quote(m.Groups[3].Value) + ")";
             result = Regex.Replace(result, @"\bbigint\s+IDENTITY\s*\(1,1\)", "INTEGER PRIMARY KEY AUTOINCREMENT", Ignore);
