@@ -133,5 +133,15 @@ namespace FIRE.Tests
             Assert.Equal("C1001", Shown(report, "descSerial"));
             fire.Close();
         }
+
+        [Fact]
+        public void BillOfSaleWithABillOpenBringsItToTheFrontBeforeAskingForAnyChoice()
+        {
+            Fire fire = FireTests.RestoredSample();
+            Helpers.Answer(() => fire.billOfSaleToolStripMenuItem.PerformClick(), Choose(2, -1));
+            Assert.Empty(Helpers.Answer(() => fire.billOfSaleToolStripMenuItem.PerformClick(), Choose(0, -1)));
+            Assert.Equal("C1001", Shown(Report<Report_BOS>(fire), "descSerial"));
+            fire.Close();
+        }
     }
 }

@@ -236,10 +236,17 @@ namespace FIRE
         }
 
         /// <summary>
-        /// A bill of sale for the first entry chosen in the print selection.
+        /// A bill of sale for the first entry chosen in the print selection. As with the police
+        /// report, an open bill is brought to the front before any selection is asked for.
         /// </summary>
         private void billOfSaleToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            Form open = Array.Find(MdiChildren, f => f is Report_BOS);
+            if (open != null)
+            {
+                open.Focus();
+                return;
+            }
             PrintSelection selection = new PrintSelection();
             if (selection.ShowDialog(this) == DialogResult.OK && selection.alBBEntriesSel.Count > 0)
                 gFire.newMdi(new Report_BOS(new BoundBookEntry { Id = (FIRETypes.RowID)selection.alBBEntriesSel[0] }));
