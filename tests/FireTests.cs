@@ -30,16 +30,24 @@ namespace FIRE.Tests
             return fire;
         }
 
-        [Fact]
-        public void FirstRunCreatesTheDatabaseAndOpensTheMainWindowAndASecondStartOpensStraightIntoIt()
+        /// <summary>
+        /// The first start of a new process on a new installation: no settings file, no database
+        /// and no storage yet.
+        /// </summary>
+        private static void NewInstallation()
         {
             Tools.Pathing._InstallingPath = Helpers.BinDirectory;
             if (Global.g_Settings != null)
                 Global.g_Settings.Dispose();
             File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "FIRE.bin"));
             File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "Fires.accdb"));
-            // A new process has no storage yet.
             Global.g_CurrentBase.SetCurrentDataStorage(null);
+        }
+
+        [Fact]
+        public void FirstRunCreatesTheDatabaseAndOpensTheMainWindowAndASecondStartOpensStraightIntoIt()
+        {
+            NewInstallation();
 
             Fire fire = new Fire();
             Assert.Equal(new[] { "Storage Selection" }, Helpers.Answer(Global.Initialize, DialogResult.OK));
@@ -61,11 +69,7 @@ namespace FIRE.Tests
         [Fact]
         public void ACancelledFirstStartSaysSoOnceOpensWithoutDataMenusAndStorageSettingsThenSetUpAWorkingStorage()
         {
-            Tools.Pathing._InstallingPath = Helpers.BinDirectory;
-            if (Global.g_Settings != null)
-                Global.g_Settings.Dispose();
-            File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "FIRE.bin"));
-            Global.g_CurrentBase.SetCurrentDataStorage(null);
+            NewInstallation();
 
             Fire fire = new Fire();
             Helpers.Answer(Global.Initialize, DialogResult.Cancel);
