@@ -127,6 +127,26 @@ namespace FIRE.Tests
         }
 
         [Fact]
+        public void MovingToAnotherDatabaseOrServerAsksToCopyTheDataAndNoOpensItAsItIs()
+        {
+            NewServerFolder();
+            Fire fire = FireTests.RestoredSample();
+            Helpers.Answer(() => fire.storageSettingsToolStripMenuItem_Click(fire, null), ChooseServer("branch"), DialogResult.Yes);
+            Func<Form, DialogResult> copy2 = f =>
+            {
+                ChooseServer("branch")(f);
+                Fields(f)["tbDatabase"].Text = "Copy2";
+                return DialogResult.OK;
+            };
+            Assert.Equal(new[] { "Storage Selection", "Storage Settings" },
+                         Helpers.Answer(() => fire.storageSettingsToolStripMenuItem_Click(fire, null), copy2, DialogResult.Yes));
+            Assert.Equal(4, Global.g_CurrentBase.CurrentDataStorage.bbCount());
+            Helpers.Answer(() => fire.storageSettingsToolStripMenuItem_Click(fire, null), ChooseServer("spare"), DialogResult.No);
+            Assert.Equal(0, Global.g_CurrentBase.CurrentDataStorage.bbCount());
+            fire.Close();
+        }
+
+        [Fact]
         public void TheResetStorageSettingsSwitchCopiesTheDataAsTheMenuDoes()
         {
             NewServerFolder();

@@ -224,7 +224,7 @@ namespace FIRE
             if (sts.ShowDialog(this) != DialogResult.OK)
                 return;
 
-            bool migrate = sts.SelectedType != Global.g_Settings.TheStorageType &&
+            bool migrate = (sts.SelectedType != Global.g_Settings.TheStorageType || sts.Parameters != Global.g_Settings.Parameters) &&
                            MessageBox.Show("Copy the data stored now into the new storage?", "Storage Settings",
                                            MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
             Global.g_Settings.TheStorageType = sts.SelectedType;
@@ -244,7 +244,7 @@ namespace FIRE
             Form open = Array.Find(MdiChildren, f => f is Report_BOS);
             if (open != null)
             {
-                open.Focus();
+                open.Activate();
                 return;
             }
             PrintSelection selection = new PrintSelection();
