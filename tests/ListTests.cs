@@ -64,6 +64,17 @@ namespace FIRE.Tests
         }
 
         [Fact]
+        public void AnOpenListAskedForAgainBecomesTheActiveWindow()
+        {
+            Fire fire = FireTests.RestoredSample();
+            FFL_List list = Open<FFL_List>(fire, fire.fflListToolStripMenuItem);
+            Open<Permit_List>(fire, fire.permitListToolStripMenuItem);
+            Assert.Same(list, Open<FFL_List>(fire, fire.fflListToolStripMenuItem));
+            Assert.Same(list, fire.ActiveMdiChild);
+            fire.Close();
+        }
+
+        [Fact]
         public void DeletingALicenceInUseHidesItAndAnUnusedOneIsDeleted()
         {
             Fire fire = FireTests.RestoredSample();

@@ -135,11 +135,13 @@ namespace FIRE.Tests
         }
 
         [Fact]
-        public void BillOfSaleWithABillOpenBringsItToTheFrontBeforeAskingForAnyChoice()
+        public void BillOfSaleWithABillOpenBehindAnotherWindowMakesItTheActiveOneBeforeAskingForAnyChoice()
         {
             Fire fire = FireTests.RestoredSample();
             Helpers.Answer(() => fire.billOfSaleToolStripMenuItem.PerformClick(), Choose(2, -1));
+            fire.fflListToolStripMenuItem.PerformClick();
             Assert.Empty(Helpers.Answer(() => fire.billOfSaleToolStripMenuItem.PerformClick(), Choose(0, -1)));
+            Assert.Same(Report<Report_BOS>(fire), fire.ActiveMdiChild);
             Assert.Equal("C1001", Shown(Report<Report_BOS>(fire), "descSerial"));
             fire.Close();
         }

@@ -53,10 +53,10 @@ namespace FIRE
 			{
 				if (item.GetType() == theForm.GetType())
 				{
-					item.Focus();
+					item.Activate();
 					// Reuses an open window of the same type and refreshes its list: FFL windows
 					// get a null argument, permit windows get the window itself. SetFocusIfExists
-					// is not read; focus is always given.
+					// is not read; the window is always made the active one.
 					if (item is IFireFFL)
 						((IFireFFL)item).IFFLListUpdated(null);
 					else if (item is IFirePermit)
