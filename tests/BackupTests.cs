@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using FIRETypes;
@@ -15,7 +16,7 @@ namespace FIRE.Tests
             s.fflNew("03", new DateTime(2030, 1, 1), "1-23-456", "Dealer", "1 Main St", "PO Box 1", Helpers.Picture(System.Drawing.Color.Red));
             RowID ffl = Storage_Data.LastIDStored;
             s.pNew(new Permit(new DateTime(2021, 2, 3), new DateTime(2026, 2, 3), "TX", "P-1", null));
-            s.bbNew(new bbDescription { Model = "M1", Serial = "A1", Type = "1" }, new bbReceipt { Date = new DateTime(2020, 1, 2), FFLId = ffl, NameAddrLicNo = "Seller 'Bob'" });
+            s.bbNew(new bbDescription { Model = "M1", Serial = "A1", Type = "1" }, new bbReceipt { Date = new DateTime(2020, 1, 2), FFLId = ffl, NameAddrLicNo = "Seller 'Bob'\nAustin TX" });
             RowID entry = Storage_Data.LastIDStored;
             s.bbAddPicture(entry, Helpers.Picture(System.Drawing.Color.Green));
             s.bbUpdate(entry, new bbDescription { Model = "M1 Carbine", Serial = "A1", Type = "1" }, new bbReceipt { Date = new DateTime(2020, 1, 2), FFLId = ffl },
@@ -29,10 +30,11 @@ namespace FIRE.Tests
         {
             Storage_Data s = StorageWithData();
             string file = Path.Combine(Path.GetTempPath(), "fire-backup-test.fbk");
-            File.Delete(file);
+            File.WriteAllText(file, string.Concat(Enumerable.Repeat("an older, larger backup\n", 5000)));
             BackupRestoreStats written = null;
             Helpers.Answer(() => written = s.Backup(file), DialogResult.OK);
             Assert.True(written.IsEqual(1, 1, 1, 1));
+            Assert.DoesNotContain("an older, larger backup", File.ReadAllText(file));
             Assert.True(Global.BackupDone);
 
             s = Helpers.NewAccessStorage();
@@ -65,12 +67,45 @@ namespace FIRE.Tests
             Assert.Equal("Restore Error", titles[1]);
             Assert.Equal(1, s.bbCount());
             Assert.Equal(1, s.fflCount());
+
+            // A backup whose timestamp line (2) or a record (6) is damaged stops, and leaves no
+            // transaction open to swallow what the next restore stores.
+            file = Path.Combine(Path.GetTempPath(), "fire-damaged-backup.fbk");
+            foreach (int damaged in new[] { 2, 6 })
+            {
+                File.Delete(file);
+                Helpers.Answer(() => s.Backup(file), DialogResult.OK);
+                byte[] bytes = File.ReadAllBytes(file);
+                int start = 0;
+                for (int line = 0; line < damaged; line++)
+                    start = Array.IndexOf(bytes, (byte)'\n', start) + 1;
+                for (int i = start; bytes[i] != '\n'; i++)
+                    bytes[i] = (byte)'?';
+                File.WriteAllBytes(file, bytes);
+                try
+                {
+                    Helpers.Answer(() => s.Restore(file), DialogResult.OK, DialogResult.OK);
+                }
+                catch (FormatException)
+                {
+                }
+                Helpers.Answer(() => s.Restore(FireTests.Sample), DialogResult.OK);
+                Global.g_CurrentBase.InitializeMyStorage(false);
+                s = Global.g_CurrentBase.CurrentDataStorage;
+                Assert.Equal(4, s.bbCount());
+            }
         }
 
         [Fact]
         public void CloneCopiesEveryTableIntoAnotherOleDbStorage()
         {
             Storage_Data s = StorageWithData();
+            // Columns left empty by other programs: a date, a price and a flag.
+            using (Mono.Data.Sqlite.SqliteCommand nulls = s.DbConnection.Sqlite.CreateCommand())
+            {
+                nulls.CommandText = "UPDATE BoundBook_Disposition SET BBDI_Date = NULL, BBDI_Price = NULL; UPDATE FFL SET FFL_IsHidden = NULL";
+                nulls.ExecuteNonQuery();
+            }
             Storage_Data copy = StorageContainer.CreateTheStorage(StorageContainer.ContainerTypes.MSAccess);
             string other = Path.Combine(Path.GetTempPath(), "fire-clone-test.accdb");
             File.Delete(other);
@@ -79,6 +114,7 @@ namespace FIRE.Tests
 
             Assert.True(s.Clone(copy));
             Assert.Equal(1, copy.bbCount());
+            Assert.Equal(1, copy.fflCount());
             Assert.Equal(1, copy.imgCount());
             Assert.Equal("M1 Carbine", copy.bbGetFirst().descModel);
             Assert.True(copy.bbGetFirst().HasAudits);

@@ -168,7 +168,7 @@ namespace FIRE
             else throw new System.Exception("clsCommon.Storage_Backup.RestoreTo does not define " + TheDestination.GetType().Name);
             WriteToLog("Restore completed" + Environment.NewLine + BackupRestoreNewStats.ToString());
 
-            if (Global.g_CurrentBase.CurrentDataStorage.CompressTheBackup)
+            if (BackupRestorePreviousStats.Compressed)
             {
                 theZipper.Close();
                 WriteToLog("Zipper closed");
@@ -191,9 +191,9 @@ namespace FIRE
                 TheDestination.DbConnection.Open();
                 WriteToLog("Destination connection opened");
             }
+            DateTime SourceBackupTimestamp = DateTime.Parse(myReader.ReadLine());
             OleDbTransaction myCommitableTransaction = TheDestination.DbConnection.BeginTransaction();
 
-            DateTime SourceBackupTimestamp = DateTime.Parse(myReader.ReadLine());
             String Originator = myReader.ReadLine();
             WriteToLog("Backup source: " + Originator);
             String thisTableName = myReader.ReadLine();
@@ -215,7 +215,7 @@ namespace FIRE
 
                     thisTableName = myReader.ReadLine();
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     MessageBox.Show(ex.Message, TheDestination.MyName + " Restore Error");
                     WriteToLog(ex.Message);
@@ -265,7 +265,7 @@ namespace FIRE
             if (Global.g_CurrentBase.CurrentDataStorage.CompressTheBackup)
             {
                 WriteToLog("Compression ON");
-                theZipper = new GZipStream(myStream, CompressionMode.Compress);
+                theZipper = new GZipStream(myStream, CompressionMode.Compress, true);
                 myWriter = new StreamWriter(theZipper);
             }
             else
@@ -316,6 +316,11 @@ namespace FIRE
 
                 myWriter.WriteLine("<eod>");
                 WriteToLog("<eod> written");
+            }
+            else
+            {
+                Close(false);
+                return null;
             }
 
             EndBackup(BackupStats);
@@ -451,9 +456,10 @@ namespace FIRE
             while (myReader.Read())
             {
                 String valueText = theTable.AllValues(myReader, Delimeter);
-                myWriter.WriteLine(valueText.Replace("\r\n", "<CRLF>").Replace("\n\r", "<CRLF>"));
+                myWriter.WriteLine(valueText.Replace("\r\n", "<CRLF>").Replace("\n\r", "<CRLF>").Replace("\n", "<CRLF>").Replace("\r", "<CRLF>"));
                 RecordsProcessed++;
             }
+            myReader.Close();
 
             WriteToLog("Records process for " + theTable.RawName + ": " + RecordsProcessed);
             myWriter.WriteLine("<eot>");
@@ -492,6 +498,7 @@ namespace FIRE
             try
             {
                 myStream.Seek(0, SeekOrigin.Begin);
+                myStream.SetLength(0);
                 myWriter.WriteLine(_FileHeader);
                 myWriter.WriteLine(DateTime.Now.ToString());
             }
@@ -522,6 +529,7 @@ namespace FIRE
             myWriter.Flush();
             if (BackupStats.Compressed)
             {
+                theZipper.Close();
                 myWriter = new StreamWriter(myStream);
                 WriteToLog("Zipper closed");
             }

@@ -381,7 +381,7 @@ namespace FIRE
         /// Builds one row as SQL literals, in the reader's column order, joined by Delimeter. With
         /// no dstStorage, the current global storage decides the dialect. Bools become 1 or 0;
         /// strings are quoted with quotes doubled, so it's becomes 'it''s'. A null string column
-        /// gives '' because DBNull prints as empty text.
+        /// gives '' because DBNull prints as empty text; a null date, bool or number gives NULL.
         /// </summary>
         public string AllValues(OleDbDataReader myReader, Storage_Data dstStorage, string Delimeter)
         {
@@ -408,9 +408,8 @@ namespace FIRE
                             case DBTypeName.Date:
                                 if (myReader.IsDBNull(i))
                                 {
-                                    // A null Date adds no text at all, so that position is empty
-                                    // between delimiters.
-                                    result += string.Empty;
+                                    // A null Date is written as NULL.
+                                    result += "NULL";
                                 }
                                 else
                                 {
@@ -460,11 +459,11 @@ namespace FIRE
                     {
                         if (type == typeof(bool))
                         {
-                            result += myReader.GetBoolean(i) ? "1" : "0";
+                            result += myReader.IsDBNull(i) ? "NULL" : myReader.GetBoolean(i) ? "1" : "0";
                         }
                         else
                         {
-                            result += myReader.GetValue(i).ToString();
+                            result += myReader.IsDBNull(i) ? "NULL" : myReader.GetValue(i).ToString();
                         }
                     }
                 }
@@ -560,6 +559,7 @@ namespace FIRE
                                 break;
                             }
                         }
+                        srcReader.Close();
                     }
                     else
                     {
