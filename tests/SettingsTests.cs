@@ -56,6 +56,30 @@ namespace FIRE.Tests
             Assert.Equal(new[] { "Settings File Error", "Storage Selection" }, Start(DialogResult.OK, DialogResult.OK));
             Assert.True(Global.g_Settings.IsValid);
             Assert.Equal(StorageContainer.ContainerTypes.MSAccess, Global.g_Settings.TheStorageType);
+
+            using (BinaryWriter w = new BinaryWriter(File.Create(SettingsFile)))
+                w.Write("x.y");
+            Assert.Equal(new[] { "Settings File Error", "Storage Selection" }, Start(DialogResult.OK, DialogResult.OK));
+            Assert.True(Global.g_Settings.IsValid);
+        }
+
+        [Fact]
+        public void ASettingsFileThatCannotBeOpenedIsReportedAndNeverWritten()
+        {
+            Start(DialogResult.OK);
+            Global.g_Settings.Dispose();
+            byte[] before = File.ReadAllBytes(SettingsFile);
+            using (File.Open(SettingsFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.Equal(new[] { "Settings File", "Settings File" }, Start(DialogResult.OK, DialogResult.OK));
+                Assert.False(Global.g_Settings.IsValid);
+            }
+            // One that never opened the file is let go, as at a program's end: its finalizer
+            // writes nothing.
+            new Action(() => new PersistentStorage())();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Equal(before, File.ReadAllBytes(SettingsFile));
         }
     }
 }

@@ -173,6 +173,9 @@ namespace FIRE
 
         public void Persist()
         {
+            // A settings file that could not be opened is not written.
+            if (this.stMyStream == null)
+                return;
             // Disposing the BinaryWriter or BinaryReader also closes the stream. A stream closed
             // by an earlier read or write is reopened here.
             if (this.stMyStream != null && !this.stMyStream.CanWrite)
@@ -217,9 +220,9 @@ namespace FIRE
         {
             try
             {
-                // The stream is closed after every Persist or earlier Populate, so it is reopened
-                // before reading.
-                if (!stMyStream.CanRead)
+                // The stream is closed after every Persist or earlier Populate, or was never
+                // opened, so it is reopened before reading.
+                if (stMyStream == null || !stMyStream.CanRead)
                     stMyStream = this.CreateStream();
 
                 this.stMyStream.Seek(0, SeekOrigin.Begin);
@@ -261,17 +264,17 @@ namespace FIRE
                 }
 
             }
-            catch (EndOfStreamException e)
+            catch (System.Exception e) when (e is EndOfStreamException || e is FormatException)
             {
                 // EndOfStreamException derives from IOException, so this handler must come before
-                // the IOException one.
+                // the IOException one. A version or date that is no number or date is corrupt too.
                 MessageBox.Show($"The settings file has become corrupted; the error below was generated.  The file will be reset to  default values.{Environment.NewLine}{Environment.NewLine}{e.Message}", "Settings File Error");
                 this.SetDefaults();
                 this.Persist();
             }
             catch (IOException e)
             {
-                MessageBox.Show($"Error occured while reading settings file.{Environment.NewLine}{Environment.NewLine}{this.stMyStream.Name}{Environment.NewLine}{Environment.NewLine}{e.Message}", "Settings File");
+                MessageBox.Show($"Error occured while reading settings file.{Environment.NewLine}{Environment.NewLine}{this.strMySettingsPath}{Environment.NewLine}{Environment.NewLine}{e.Message}", "Settings File");
             }
 
             // Runs on every path that does not throw, including after a reset to defaults.
@@ -349,6 +352,7 @@ namespace FIRE
                 this.TheData.StoreType = sts.SelectedType;
                 this.TheData.StorageParameters = sts.Parameters;
             }
+            sts.Dispose();
 
             return bResult;
         }
