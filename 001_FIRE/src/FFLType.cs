@@ -24,10 +24,9 @@ namespace FIRE
                 work = "0" + work;
             else if (work.Length > 2)
             {
-                // Input longer than two characters but shorter than three throws here; e.g. "FFL"
-                // alone throws at Substring(3, 2).
+                // "FFL" alone or with one digit is padded as above, so "FFL3" becomes "03".
                 if (work.Substring(0, 3) == "FFL")
-                    work = work.Substring(3, 2);
+                    work = work.Substring(3, Math.Min(2, work.Length - 3)).PadLeft(2, '0');
                 else
                 {
                     // Tries codes 0 to 11 and matches the input against each long name. Codes with

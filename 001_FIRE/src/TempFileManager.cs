@@ -48,8 +48,9 @@ namespace FIRE
             TempDirectory = Tools.Pathing.AppTempDirectory;
             if (!Directory.Exists(TempDirectory))
                 TempDirectoryInfo = Directory.CreateDirectory(TempDirectory);
-            // The thread is built here but not started.
-            this.tGarbageCollector = new Thread(GarbageCollector);
+            // A background thread, so it does not keep the program running.
+            this.tGarbageCollector = new Thread(GarbageCollector) { IsBackground = true };
+            this.tGarbageCollector.Start();
         }
         private void GarbageCollector()
         {
@@ -90,15 +91,15 @@ namespace FIRE
             return this.Create(Owner, string.Empty);
         }
         /// <summary>
-        /// With no suggested name the current tick count is used; an existing file returns an empty
-        /// string, and a path already tracked makes Hashtable.Add throw.
+        /// With no suggested name a new unique name is used; an existing file returns an empty
+        /// string, and a suggested path already tracked makes Hashtable.Add throw.
         /// </summary>
         public string Create(object Owner, string SuggestedFileName)
         {
             TempFileData TFD = new TempFileData(this,
                 Path.Combine(
                     this.TempDirectory,
-                    SuggestedFileName.Trim().Length > 0 ? SuggestedFileName : DateTime.Now.Ticks.ToString()));
+                    SuggestedFileName.Trim().Length > 0 ? SuggestedFileName : Guid.NewGuid().ToString("N")));
             if (File.Exists(TFD.FullPath))
                 return string.Empty;
             FileCache.Add(TFD.FullPath, TFD);
@@ -114,9 +115,16 @@ namespace FIRE
             TempFileData TFD = (TempFileData)FileCache[FullPath];
             if (TFD != null)
             {
-                // The file is deleted before the entries are dropped, so a failing delete leaves
-                // the path tracked.
-                File.Delete(TFD.FullPath);
+                // The file is deleted before the entries are dropped, so a failing delete (a file
+                // still open) leaves the path tracked for a later pass.
+                try
+                {
+                    File.Delete(TFD.FullPath);
+                }
+                catch (IOException)
+                {
+                    return;
+                }
                 FileCache.Remove(FullPath);
                 ReferenceCache.Remove(FullPath);
             }

@@ -134,15 +134,15 @@ namespace FIRE
         internal static class Key
         {
             /// <summary>
-            /// The formats apply to strings, so the padding does nothing; a date of 2024-03-05
-            /// gives "202435" followed by the tick count, and dates can run together.
+            /// The date is padded, so 2024-03-05 gives "20240305" followed by the tick count, and
+            /// keys sort in date order.
             /// </summary>
             public static string MakeKey(BoundBookEntry Entry, SortedList<string, BoundBookEntry> BoundBookEntries)
             {
                 string key = string.Format("{0:0000}{1:00}{2:00}{3}",
-                                Entry.Receipt.Date.Year.ToString(),
-                                Entry.Receipt.Date.Month.ToString(),
-                                Entry.Receipt.Date.Day.ToString(),
+                                Entry.Receipt.Date.Year,
+                                Entry.Receipt.Date.Month,
+                                Entry.Receipt.Date.Day,
                                 DateTime.Now.Ticks);
                 int i = 1;
                 // On a clash 1, 2, 3... are appended in turn onto the key, so it grows as "k1",
@@ -157,9 +157,9 @@ namespace FIRE
             public static string MakeKey(BoundBookEntry Entry, Hashtable BoundBookEntries)
             {
                 string key = string.Format("{0:0000}{1:00}{2:00}{3}",
-                                Entry.Receipt.Date.Year.ToString(),
-                                Entry.Receipt.Date.Month.ToString(),
-                                Entry.Receipt.Date.Day.ToString(),
+                                Entry.Receipt.Date.Year,
+                                Entry.Receipt.Date.Month,
+                                Entry.Receipt.Date.Day,
                                 DateTime.Now.Ticks);
                 int i = 1;
                 while (BoundBookEntries.ContainsKey(key))
@@ -249,7 +249,7 @@ namespace FIRE
                 catch (System.Exception e)
                 {
                     throw Exception.CreateException("Fire.cs", "Fire()", SeverityLevel.Critical, LogLevel.Event,
-                        string.Format("public Error:  Error loading embedded resource '{0}'.", ResourceName, e));
+                        string.Format("public Error:  Error loading embedded resource '{0}'. {1}", ResourceName, e));
                 }
                 return rStream;
             }
@@ -263,10 +263,11 @@ namespace FIRE
                 System.Drawing.Image rImage = null;
                 try
                 {
-                    Stream Resource = GetEmbeddedResourceStream(ResourceName);
                     // Copied into a new Bitmap so the result does not depend on the stream; a null
                     // stream throws here and is rethrown as critical.
-                    rImage = new Bitmap(System.Drawing.Image.FromStream(Resource));
+                    using (Stream Resource = GetEmbeddedResourceStream(ResourceName))
+                    using (System.Drawing.Image Loaded = System.Drawing.Image.FromStream(Resource))
+                        rImage = new Bitmap(Loaded);
                 }
                 catch (System.Exception e)
                 {
@@ -387,6 +388,8 @@ namespace FIRE
                         ratio = (double)desiredImageHeight / (double)currentImageHeight;
                     }
                 }
+                // Same-shaped source and target can still overflow the other side: fit both.
+                ratio = Math.Min(ratio, Math.Min((double)desiredImageWidth / currentImageWidth, (double)desiredImageHeight / currentImageHeight));
                 return new Size((int)(currentImageWidth * ratio), (int)(currentImageHeight * ratio));
             }
         }
