@@ -147,6 +147,19 @@ namespace FIRE.Tests
         }
 
         [Fact]
+        public void AServerThatCannotBeOpenedLeavesTheStorageInUseOpenWithItsData()
+        {
+            NewServerFolder();
+            Fire fire = FireTests.RestoredSample();
+            Helpers.Answer(() => fire.storageSettingsToolStripMenuItem_Click(fire, null), ChooseServer("no-such-folder/branch"), DialogResult.Yes,
+                           DialogResult.OK, DialogResult.OK, DialogResult.OK);
+            Storage_Data s = Global.g_CurrentBase.CurrentDataStorage;
+            Assert.Equal(StorageContainer.ContainerTypes.MSAccess, s.MyStorageType);
+            Assert.Equal(4, s.bbCount());
+            fire.Close();
+        }
+
+        [Fact]
         public void TheResetStorageSettingsSwitchCopiesTheDataAsTheMenuDoes()
         {
             NewServerFolder();

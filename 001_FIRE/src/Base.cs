@@ -153,12 +153,13 @@ namespace FIRE
                 else
                 {
                     // On a failed open during migration, the previous (already closed) storage
-                    // becomes current again.
+                    // becomes current again and is opened again.
                     if (MigrateData)
                     {
                         MessageBox.Show("Failed to open " + DataStorage.MyName + " storage.  Reverting back to " +
                               Backup.MyName + " storage.", "Initialize Storage");
                         DataStorage = Backup;
+                        DataStorage.Open();
                     }
                     else
                     {

@@ -138,8 +138,9 @@ namespace FIRE
 
         public OleDbParameter ToDbParameter(FIRETypes.RowID TheValue)
         {
-            // Only the RowID's Id is passed on, through the object overload.
-            return ToDbParameter((object)TheValue.Id); 
+            // A row id field takes the RowID itself; any other field only its Id, through the
+            // object overload.
+            return ToDbParameter(typeof(CSharpType) == typeof(FIRETypes.RowID) ? (object)TheValue : TheValue.Id); 
         }
 
         #region ToDatabaseTypeAbstraction
@@ -215,7 +216,7 @@ namespace FIRE
                 }
                 else
                 {
-                    theParam.Value = Default; 
+                    theParam.Value = ToDbParameter(Default).Value; 
                 } 
 
             }
@@ -318,7 +319,7 @@ namespace FIRE
                             MessageBox.Show(ex.Message, "Database Error");
                             // The outer catch below takes this rethrow, shows a second message and
                             // falls through to return Default.
-                            throw ex; 
+                            throw; 
                         }
                     }
                     else if (typeof(CSharpType) == typeof(Int64))

@@ -29,10 +29,10 @@ namespace FIRE
         public enum ContainerTypes
         {
             Unknown = 0,
-            MySql = Unknown,
             File,
             MSAccess,
-            MSSqlServer
+            MSSqlServer,
+            MySql
         }
 
         /// <summary>

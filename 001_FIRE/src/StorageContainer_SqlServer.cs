@@ -373,12 +373,9 @@ namespace FIRE
             MyParameterControls.Add(tmpTextBox);
             #endregion
         }
-        /// <summary>
-        /// Despite the name, this yields "IS NOT NULL".
-        /// </summary>
         protected override string IsNullCriteria(IField Field)
         {
-            return string.Format("{0} IS NOT NULL", Field.IName);
+            return string.Format("{0} IS NULL", Field.IName);
         }
         /// <summary>
         /// Values go in as typed, so a ';' or '=' in any of them breaks the string apart when it is

@@ -186,7 +186,8 @@ namespace FIRE
                 // base.CreateDb.
                 myCatelog.Create(string.Format("Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0}", dbLocation));
 
-                // release the catalog
+                // release the catalog, and with it its connection to the new file
+                Marshal.ReleaseComObject(myCatelog);
                 myCatelog = null;
             }
 

@@ -289,7 +289,9 @@ namespace FIRE
                     TheImage = Tools.Resource.NoImageImage;
 
                 MemoryStream ms = new MemoryStream();
-                Tools.Image.scaleImage(TheImage, 50, 50).Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                using (Image Thumb = Tools.Image.scaleImage(TheImage, 50, 50))
+                    Thumb.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                TheImage.Dispose();
                 return ms.ToArray();
             }
         }
