@@ -99,6 +99,9 @@ namespace FIRE.Tests
             Assert.Equal(entry.Receipt.Date, form.Receipt.Date);
             Assert.Equal("Estate of R. Smith, Waco TX", form.Receipt.NameLic);
             Assert.Equal("900.00", form.Receipt.PurchasePrice);
+
+            form.Receipt.UnderLicense = Storage.fflGetById(collector);
+            Assert.Equal(collector.Id, Licences(form).SelectedValue);
             form.Close();
         }
 
@@ -149,6 +152,12 @@ namespace FIRE.Tests
             Interfaces.Helpers.IFFLListUpdated(null);
             Assert.Equal(4, Shown(form).Length);
             Assert.Equal(chosen, Licences(form).SelectedValue);
+
+            // With the last licence chosen, a list that gets shorter keeps a selection within it.
+            Licences(form).SelectedIndex = 3;
+            Storage.fflDelete(Licence("9-99-999-07-9A-99999"));
+            Interfaces.Helpers.IFFLListUpdated(null);
+            Assert.Equal(2, Licences(form).SelectedIndex);
 
             Storage.sSetShowFFL(false);
             Interfaces.Helpers.IFFLShowChanged(null);

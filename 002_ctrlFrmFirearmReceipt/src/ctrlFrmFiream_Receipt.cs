@@ -53,10 +53,10 @@ namespace ctrlFrmFirearm_Receipt
             if (FIRE.Global.g_CurrentBase.CurrentDataStorage.ShowFFL)
             {
                 // LoadLicenses resets the selection to 0, so the old index is put back afterwards.
-                // It is restored by position, not by value.
+                // It is restored by position, not by value, and stays within a shorter list.
                 int hld = this.receiptUnderLicense.SelectedIndex;
                 LoadLicenses();
-                receiptUnderLicense.SelectedIndex = hld;
+                receiptUnderLicense.SelectedIndex = Math.Min(hld, receiptUnderLicense.Items.Count - 1);
             }
         }
 
@@ -118,21 +118,25 @@ namespace ctrlFrmFirearm_Receipt
 			// Otherwise the image is viewed or changed by its id.
 			if(ContainerType == null)
 			{
-				FIRE.ImageUpload		imageUpload		= new FIRE.ImageUpload();
-				imageUpload.TheImage	= null;
-				if(imageUpload.ShowDialog() == DialogResult.OK)
+				using (FIRE.ImageUpload imageUpload = new FIRE.ImageUpload())
 				{
-					ShowImage(imageUpload.TheImage);
-					return;
+					imageUpload.TheImage	= null;
+					if(imageUpload.ShowDialog() == DialogResult.OK)
+					{
+						ShowImage(imageUpload.TheImage);
+						return;
+					}
 				}
 			}
 			else
 			{
-				FIRE.ImageDisplay imageDisplay	= new FIRE.ImageDisplay(ContainerType);
-				imageDisplay.ImageId			= ImageId;
-				imageDisplay.ShowDialog();
-				// Get the new image id ... could have been updated
-				ImageId							= imageDisplay.ImageId;
+				using (FIRE.ImageDisplay imageDisplay = new FIRE.ImageDisplay(ContainerType))
+				{
+					imageDisplay.ImageId			= ImageId;
+					imageDisplay.ShowDialog();
+					// Get the new image id ... could have been updated
+					ImageId							= imageDisplay.ImageId;
+				}
 				ShowImage(ImageId);
 			}
 		}
@@ -372,7 +376,7 @@ namespace ctrlFrmFirearm_Receipt
                 {
                     if (((FIRE.FFL)value).Hidden)
                         receiptUnderLicense.Enabled = false;
-                    CurrentLicense = ((FIRE.FFL)value).Id;
+                    CurrentLicense = ((FIRE.FFL)value).Id.ToString();
                 }
                 else
                 {
