@@ -56,6 +56,10 @@ namespace FIRE.Tests
             Assert.Null(grid["colImage", 1].Tag);
 
             Edit(grid, "colName", 1, "J. Q. Collector");
+            // Escape after the edit has ended leaves the stored value shown.
+            typeof(FFL_List).GetMethod("dataGridView_KeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(list, new object[] { grid, new KeyEventArgs(Keys.Escape) });
+            Assert.Equal("J. Q. Collector", grid["colName", 1].Value);
             list.Close();
             list = Open<FFL_List>(fire, fire.fflListToolStripMenuItem);
             grid = Helpers.Field<DataGridView>(list, "dataGridView");
@@ -113,6 +117,9 @@ namespace FIRE.Tests
             Click(list, "updateImageToolStripMenuItem", (Func<Form, DialogResult>)(f => { ((ImageUpload)f).TheImage = Helpers.Picture(Color.Orange); return DialogResult.OK; }));
             Assert.Equal(Color.Orange.ToArgb(), Helpers.Pixel(Storage.fflGetImage(collector.Id)).ToArgb());
             Assert.NotNull(grid["colImage", 1].Tag);
+            // A wide picture is fitted into the cell's width too.
+            Click(list, "updateImageToolStripMenuItem", (Func<Form, DialogResult>)(f => { ((ImageUpload)f).TheImage = new Bitmap(1000, 50); return DialogResult.OK; }));
+            Assert.True(((Image)grid["colImage", 1].Value).Width <= grid.Columns["colImage"].Width);
 
             string outbox = Path.Combine(Path.GetTempPath(), "fire-outbox");
             Environment.SetEnvironmentVariable("FIRE_OUTBOX", outbox);

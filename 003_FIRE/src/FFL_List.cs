@@ -156,8 +156,10 @@ namespace FIRE
             {
                 dgvc.Value = dgvc.Tag;
             }
-            // Cleared so a later Escape outside an edit cannot restore an old value.
+            // Cleared so a later Escape outside an edit cannot restore an old value or blank the
+            // cell.
             dgvc.Tag = null;
+            dgvc = null;
             gFire.UpdateMenus();
         }
 
@@ -281,6 +283,7 @@ namespace FIRE
                     MessageBox.Show("Error updating permit picture.", "Error");
                 }
             }
+            dlg.Dispose();
         }
 
         private void deleteImageToolStripMenuItem_Click(object sender, EventArgs e)
@@ -348,9 +351,9 @@ namespace FIRE
             {
                 // Text is drawn at the cell's top-left corner, so it stays at the top of 255 pixel
                 // image rows.
-                e.Graphics.DrawString(s, e.CellStyle.Font,
-                    new SolidBrush(e.CellStyle.ForeColor),
-                    e.CellBounds.X, e.CellBounds.Y);
+                using (SolidBrush brush = new SolidBrush(e.CellStyle.ForeColor))
+                    e.Graphics.DrawString(s, e.CellStyle.Font, brush,
+                        e.CellBounds.X, e.CellBounds.Y);
             }
 
             e.Handled = true;
@@ -371,6 +374,7 @@ namespace FIRE
             ImageDisplay i = new ImageDisplay(ffl);
             i.ShowDialog();
             string s = (string)i.ImageId;
+            i.Dispose();
             // A null ImageId after the dialog means the image was removed there.
             if (s == null)
             {

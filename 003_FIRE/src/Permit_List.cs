@@ -88,6 +88,7 @@ namespace FIRE
                         ThisRow.Height = 255;
                         ThisRow.Cells["colImage"].Tag = row.ImageId;
                         ThisRow.Cells["colImage"].Value = SizedImage(Image, dataGridView.Columns["colImage"].Width, ThisRow.Height);
+                        Image.Dispose();
                     }
                     ThisRow.Tag = row.Id;
                 }
@@ -200,6 +201,7 @@ namespace FIRE
                 else
                     MessageBox.Show("Error updating permit picture.", "Error");
             }
+            imageUpload.Dispose();
         }
 
         private System.Drawing.Image SizedImage(System.Drawing.Image bigImage, int width, int height)
@@ -224,8 +226,8 @@ namespace FIRE
             //Next try to convert the cell value to a string and draw it.
             if (e.Value != null)
             {
-                e.Graphics.DrawString(e.Value.ToString(), e.CellStyle.Font,
-                                 new System.Drawing.SolidBrush(e.CellStyle.ForeColor),
+                using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(e.CellStyle.ForeColor))
+                    e.Graphics.DrawString(e.Value.ToString(), e.CellStyle.Font, brush,
                                      e.CellBounds.X, e.CellBounds.Y);
             }
             //Indicate that the cell has been painted and does not need further processing
@@ -249,6 +251,7 @@ namespace FIRE
             // A null ImageId means the permit has no picture after the dialog closes. Any other
             // value must be a string or the cast throws.
             string ImageId = (string)Form.ImageId;
+            Form.Dispose();
             if (ImageId == null)
             {
                 Row.Cells["colImage"].Tag = null;

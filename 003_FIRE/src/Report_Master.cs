@@ -80,7 +80,8 @@ namespace FIRE
 			DetailBindingSource.DataMember = "Permits";
 			DetailBindingSource.DataSource = typeof(Reports);
 			reportViewer1.Dock = System.Windows.Forms.DockStyle.Fill;
-			reportViewer1.LocalReport.LoadReportDefinition(Tools.Resource.GetEmbeddedResourceStream("Report_Master.rdlc"));
+			using (System.IO.Stream definition = Tools.Resource.GetEmbeddedResourceStream("Report_Master.rdlc"))
+				reportViewer1.LocalReport.LoadReportDefinition(definition);
 			reportViewer1.Location = new System.Drawing.Point(0, 0);
 			reportViewer1.Name = "reportViewer1";
 			reportViewer1.Size = new System.Drawing.Size(499, 259);
