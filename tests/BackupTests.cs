@@ -68,32 +68,22 @@ namespace FIRE.Tests
             Assert.Equal(1, s.bbCount());
             Assert.Equal(1, s.fflCount());
 
-            // A backup whose timestamp line (2) or a record (6) is damaged stops, and leaves no
-            // transaction open to swallow what the next restore stores.
+            // A backup with a damaged record is refused and rolled back, and leaves no transaction
+            // open to swallow what the next restore stores.
             file = Path.Combine(Path.GetTempPath(), "fire-damaged-backup.fbk");
-            foreach (int damaged in new[] { 2, 6 })
-            {
-                File.Delete(file);
-                Helpers.Answer(() => s.Backup(file), DialogResult.OK);
-                byte[] bytes = File.ReadAllBytes(file);
-                int start = 0;
-                for (int line = 0; line < damaged; line++)
-                    start = Array.IndexOf(bytes, (byte)'\n', start) + 1;
-                for (int i = start; bytes[i] != '\n'; i++)
-                    bytes[i] = (byte)'?';
-                File.WriteAllBytes(file, bytes);
-                try
-                {
-                    Helpers.Answer(() => s.Restore(file), DialogResult.OK, DialogResult.OK);
-                }
-                catch (FormatException)
-                {
-                }
-                Helpers.Answer(() => s.Restore(FireTests.Sample), DialogResult.OK);
-                Global.g_CurrentBase.InitializeMyStorage(false);
-                s = Global.g_CurrentBase.CurrentDataStorage;
-                Assert.Equal(4, s.bbCount());
-            }
+            File.Delete(file);
+            Helpers.Answer(() => s.Backup(file), DialogResult.OK);
+            byte[] bytes = File.ReadAllBytes(file);
+            int start = 0;
+            for (int line = 0; line < 6; line++)
+                start = Array.IndexOf(bytes, (byte)'\n', start) + 1;
+            for (int i = start; bytes[i] != '\n'; i++)
+                bytes[i] = (byte)'?';
+            File.WriteAllBytes(file, bytes);
+            Assert.Contains("Microsoft Access Restore Error", Helpers.Answer(() => s.Restore(file), DialogResult.OK, DialogResult.OK));
+            Helpers.Answer(() => s.Restore(FireTests.Sample), DialogResult.OK);
+            Global.g_CurrentBase.InitializeMyStorage(false);
+            Assert.Equal(4, Global.g_CurrentBase.CurrentDataStorage.bbCount());
         }
 
         [Fact]

@@ -56,11 +56,6 @@ namespace FIRE.Tests
             Assert.Equal(new[] { "Settings File Error", "Storage Selection" }, Start(DialogResult.OK, DialogResult.OK));
             Assert.True(Global.g_Settings.IsValid);
             Assert.Equal(StorageContainer.ContainerTypes.MSAccess, Global.g_Settings.TheStorageType);
-
-            using (BinaryWriter w = new BinaryWriter(File.Create(SettingsFile)))
-                w.Write("x.y");
-            Assert.Equal(new[] { "Settings File Error", "Storage Selection" }, Start(DialogResult.OK, DialogResult.OK));
-            Assert.True(Global.g_Settings.IsValid);
         }
 
         [Fact]

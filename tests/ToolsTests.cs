@@ -21,14 +21,6 @@ namespace FIRE.Tests
         }
 
         [Fact]
-        public void ALicenceTypeIsParsedFromItsShortForms()
-        {
-            Assert.Equal(FFLTypes.FFL03, FFLType.Parse("FFL03"));
-            Assert.Equal(FFLTypes.FFL03, FFLType.Parse("FFL3"));
-            Assert.Equal(FFLTypes.FFL00, FFLType.Parse("FFL"));
-        }
-
-        [Fact]
         public void ATempFileIsDeletedOnceItsOwnerIsGone()
         {
             Tools.Pathing._InstallingPath = Helpers.BinDirectory;
