@@ -235,7 +235,7 @@ namespace FIRE
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.Text = "FFL List";
-            this.Load += new System.EventHandler(this.Permit_List_Load);
+            this.Load += new System.EventHandler(this.FFL_List_Load);
             ((System.ComponentModel.ISupportInitialize)(this.dataGridView)).EndInit();
             this.contextMenu.ResumeLayout(false);
             this.ResumeLayout(false);

@@ -47,7 +47,7 @@ namespace FIRE
             LoadDataList();
         }
 
-        private void Permit_List_Load(object sender, EventArgs e)
+        private void FFL_List_Load(object sender, EventArgs e)
         {
             RefreshDisplay();
         }

@@ -53,7 +53,7 @@ namespace FIRE
             reportViewer1.RefreshReport();
         }
 
-        private void Report_BoundBook_FormClosed(object sender, FormClosedEventArgs e)
+        private void Report_BOS_FormClosed(object sender, FormClosedEventArgs e)
         {
         }
 
@@ -112,7 +112,7 @@ namespace FIRE
             ShowIcon = false;
             ShowInTaskbar = false;
             Text = "Report: Bill Of Sale";
-            FormClosed += new FormClosedEventHandler(Report_BoundBook_FormClosed);
+            FormClosed += new FormClosedEventHandler(Report_BOS_FormClosed);
             ((ISupportInitialize) (reportsBindingSource)).EndInit();
             ResumeLayout(false);
         }

@@ -32,13 +32,13 @@ namespace FIRE
 		/// Load runs once when the form is first shown, so the subreport handler is attached once,
 		/// before the first render.
 		/// </summary>
-		private void Report_Detailed_Load(object sender, EventArgs e)
+		private void Report_Master_Load(object sender, EventArgs e)
 		{
 			reportViewer1.LocalReport.SubreportProcessing += Global.SubreportEventHandler;
 			reportViewer1.RefreshReport();
 		}
 
-		private void Report_Detailed_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)
+		private void Report_Master_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)
 		{
 		}
 
@@ -96,8 +96,8 @@ namespace FIRE
 			ShowIcon = false;
 			ShowInTaskbar = false;
 			Text = "Report: Detailed";
-			FormClosed += new System.Windows.Forms.FormClosedEventHandler(Report_Detailed_FormClosed);
-			Load += new EventHandler(Report_Detailed_Load);
+			FormClosed += new System.Windows.Forms.FormClosedEventHandler(Report_Master_FormClosed);
+			Load += new EventHandler(Report_Master_Load);
 			((ISupportInitialize) (DetailBindingSource)).EndInit();
 			((ISupportInitialize) (ReportBindingSource)).EndInit();
 			ResumeLayout(false);
