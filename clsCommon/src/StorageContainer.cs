@@ -74,7 +74,7 @@ namespace FIRE
             }
 
             if (opt == null ||
-                opt.SortingOrdinal == 999)
+                opt.SortingOrdinal == Storage_Data.SortOrdinals.StorageTypeUnavailable)
                 return StorageOption.Unknown;
 
             return opt;

@@ -419,7 +419,7 @@ namespace FIRE
         }
         public override List<object> ParameterControls { get { return this.MyParameterControls; } }
         public override StorageContainer.ContainerTypes MyStorageType { get { return StorageContainer.ContainerTypes.MSSqlServer; } }
-        public override int SortOrdinal { get { return 1; } }
+        public override int SortOrdinal { get { return SortOrdinals.MSSqlServer; } }
         public override string DefaultConnectStringTemplate { get { return "server=;database=;uid=;pwd=;"; } }
         public override string HumanName { get { return "Microsoft SQL Server"; } }
         /// <summary>

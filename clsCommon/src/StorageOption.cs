@@ -14,7 +14,7 @@ namespace FIRE
         /// Sort ordinal 999 places this entry after real options. Its type is null, so
         /// ConnectString and SetParameters throw when called on it.
         /// </summary>
-        public static StorageOption Unknown = new StorageOption("Unknown", ContainerTypes.Unknown, 999, string.Empty, new List<object>(), null);
+        public static StorageOption Unknown = new StorageOption("Unknown", ContainerTypes.Unknown, Storage_Data.SortOrdinals.StorageTypeUnavailable, string.Empty, new List<object>(), null);
         
         private string name = string.Empty;
         private int sorterOrd = -1;

@@ -84,7 +84,7 @@ namespace FIRE
         }
 
         public override string HumanName { get { return "Microsoft Access"; } }
-        public override int SortOrdinal { get { return 0; } }
+        public override int SortOrdinal { get { return SortOrdinals.MSAccess; } }
         public override ContainerTypes MyStorageType { get { return ContainerTypes.MSAccess; } }
         public override string DatabaseName { get { return "Fires.accdb"; } }
         protected override bool UseDB() { return true; }
