@@ -35,8 +35,6 @@ namespace FIRE
 
         private Image NoImage {
             get {
-                int n = dataGridView.Rows[0].MinimumHeight;
-                int w = dataGridView.Columns["colImage"].Width;
                 return Tools.Image.BlankImage(8, 8);
             }
         }
@@ -268,10 +266,9 @@ namespace FIRE
 
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                object o = null;
                 // Returns the new image id, or null on failure; the id goes in the Tag so the
                 // image menu items become enabled.
-                o = Global.g_CurrentBase.CurrentDataStorage.fflUpdateImage(dr.Tag, dlg.TheImage);
+                object o = Global.g_CurrentBase.CurrentDataStorage.fflUpdateImage(dr.Tag, dlg.TheImage);
                 if (o != null)
                 {
                     dr.Height = 255;

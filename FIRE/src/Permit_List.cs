@@ -164,7 +164,7 @@ namespace FIRE
                 SetContextMenu(e.RowIndex);
                 // The cell rectangle plus the click offset inside the cell gives the menu position
                 // in grid coordinates.
-                contextMenu.Show((Control)sender, (int)mouseArea.Left + e.X, mouseArea.Top + e.Y);
+                contextMenu.Show((Control)sender, mouseArea.Left + e.X, mouseArea.Top + e.Y);
             }
 
         }

@@ -36,9 +36,8 @@ namespace FIRE
         private void Initialize(BoundBookEntry BookEntry)
         {
             // The entry is read again by Id from the current data storage, so the report shows the
-            // stored record and not the object passed in. The result must be a BoundBookEntry or
-            // the cast throws.
-            CurrentEntry = (BoundBookEntry) Global.g_CurrentBase.CurrentDataStorage.bbGetById(BookEntry.Id);
+            // stored record and not the object passed in.
+            CurrentEntry = Global.g_CurrentBase.CurrentDataStorage.bbGetById(BookEntry.Id);
             // This creates the binding source and the viewer, so it must run before they are set
             // below.
             InitializeComponent();

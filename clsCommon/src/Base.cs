@@ -163,10 +163,6 @@ namespace FIRE
                     }
                     else
                     {
-                        string Name = "unknown";
-
-                        if (DataStorage != null)
-                            Name = DataStorage.MyName;
                         MessageBox.Show("Failed to open " + DataStorage.MyName + " storage.",
                                         "Initialize Storage");
                     }

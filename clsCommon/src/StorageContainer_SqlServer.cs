@@ -121,9 +121,7 @@ namespace FIRE
                 bool rVerified = false;
                 if (LastVerified < System.DateTime.Now.Subtract(VerifyWaitInterval))
                 {
-                    rVerified = true;
-                    // Overwrites the line above, so a closed connection fails verification at
-                    // once.
+                    // A closed connection fails verification at once.
                     rVerified = myConnection.State == System.Data.ConnectionState.Open;
                     if (rVerified) rVerified = this.DatabaseExists;
                     if (rVerified)

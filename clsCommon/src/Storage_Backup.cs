@@ -380,7 +380,6 @@ namespace FIRE
         private void EndRestore(BackupRestoreStats statsOld, BackupRestoreStats statsNew)
         {
             WriteToLog("Restore complete");
-            BackupRestoreStats statsNow = new BackupRestoreStats();
 
             if (!statsNew.IsEqual(statsOld))
             {
@@ -444,8 +443,7 @@ namespace FIRE
             // Yes, this is SQL injection prone, however with it being internal, it just doesn't matter so much
             String strCommand = String.Format("SELECT {0} FROM {1}", FieldsToGet, theTable.TableName);
 
-            OleDbCommand myCommand = new OleDbCommand();
-            myCommand = new OleDbCommand(strCommand, theTable.Definition.Database.DbConnection);
+            OleDbCommand myCommand = new OleDbCommand(strCommand, theTable.Definition.Database.DbConnection);
 
             OleDbDataReader myReader = myCommand.ExecuteReader(System.Data.CommandBehavior.Default);
 

@@ -97,8 +97,6 @@ namespace System.Data.OleDb
         public OleDbTransaction Transaction;
         public readonly OleDbParameterCollection Parameters = new OleDbParameterCollection();
 
-        public OleDbCommand() { }
-
         public OleDbCommand(string commandText, OleDbConnection connection)
         {
             CommandText = commandText;
