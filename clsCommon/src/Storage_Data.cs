@@ -484,7 +484,7 @@ namespace FIRE
 #region FFL (Federal Firearms License) Methods
 
         public abstract Image fflGetImage(string Id);
-        public abstract bool fflDeleteImage(object PermitId);
+        public abstract bool fflDeleteImage(object FFLId);
         public abstract bool fflDeleteImage(DataGridView TheDataGrid);
         public abstract object fflUpdateImage(
                                               object FFLId,

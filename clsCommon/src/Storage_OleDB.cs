@@ -585,9 +585,9 @@ namespace FIRE
             return ReadImage(TableName.FFL, FieldName.FFL.Image, FieldName.FFL.Id, Id);
         }
 
-        public override bool fflDeleteImage(object PermitId)
+        public override bool fflDeleteImage(object FFLId)
         {
-            return WriteImage(TableName.FFL, FieldName.FFL.Image, FieldName.FFL.Id, PermitId, null);
+            return WriteImage(TableName.FFL, FieldName.FFL.Image, FieldName.FFL.Id, FFLId, null);
         }
 
         public override bool fflDeleteImage(DataGridView TheDataGrid)
