@@ -40,10 +40,15 @@ namespace FIRE.Tests
         [Fact]
         public void TheSelectionShowsTheServerFieldsFromTheSavedStringAndBuildsTheStringToSave()
         {
+            // A first run that picks SQL Server, then the selection shown again, as Storage Settings shows it.
             Tools.Pathing._InstallingPath = Helpers.BinDirectory;
+            if (Global.g_Settings != null)
+                Global.g_Settings.Dispose();
+            File.Delete(Path.Combine(Tools.Pathing.AppDataDirectory, "FIRE.bin"));
+            Helpers.Answer(Global.Initialize, ChooseServer("alpha"));
             StorageTypeSelection selection = new StorageTypeSelection();
-            selection.SelectedType = StorageContainer.ContainerTypes.MSSqlServer;
-            selection.Parameters = "server=alpha;database=Fire;uid=sa;pwd=secret";
+            selection.SelectedType = Global.g_Settings.TheStorageType;
+            selection.Parameters = Global.g_Settings.Parameters;
             string[] shown = null;
             Helpers.Answer(() => selection.ShowDialog(), (Func<Form, DialogResult>)(f =>
             {

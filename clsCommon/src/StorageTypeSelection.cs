@@ -44,6 +44,9 @@ namespace FIRE
                 if (DialogResult == DialogResult.OK)
                     Accept();
             };
+            // The fields belong to the storage types and serve every selection: they are handed
+            // back before this dialog is disposed with its group box.
+            FormClosed += (s, e) => gbParameters.Controls.Clear();
         }
 
         /// <summary>
